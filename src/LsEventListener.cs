@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -173,6 +174,8 @@ public sealed class LsEventListener {
 			
 			var type = member.listener.GetType();
 			var methodInfo = type.GetMethod(member.listenerMethodName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+			if (methodInfo == null)
+				methodInfo = type.BaseType.GetMethod(member.listenerMethodName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 
 			if (methodInfo == null)
 				continue;

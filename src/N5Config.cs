@@ -146,4 +146,24 @@ public float maxGuideAngle = 82.5f;
         // Equals the number of upgrade steps, 10 with the default array.
         return arrayCannonBallUpgradeCost.Length;
     }
+
+    //==================== 기사 관리 창 ====================//
+    /// <summary>
+    /// List items whose rate and power labels are filled once every this many items.
+    /// </summary>
+    public int displayKnightPrefabPerFrameCount = 3;
+    /// <summary>
+    /// Skill-value thresholds of the rate icon on a maxed knight.
+    /// </summary>
+    public int displayKnightSkillValueRate099 = 99;
+    public int displayKnightSkillValueRate100 = 100;
+    /// <summary>
+    /// Price of the next cannonball of a cannon holding N balls (index N, 0..cannonCannonballHaveMax).
+    /// </summary>
+    public int[] arrayCannonPrice = new int[] { 1000, 1000, 1500, 2000, 3000, 4000, 5000, 6500, 8000, 10000, 0 };
+    /// <summary>
+    /// Per cannon slot: defence-drum level (0 = none) and arrangement type (0 plus, 1 credit, 2 fast, 3 bomb).
+    /// </summary>
+    public int[] arrayCannonDrumDefenceLevel = new int[] { 1, 0, 0, 0, 0, 0 };
+    public int[] arrayCannonSkillType = new int[] { 0, 1, 2, 3, 1, 2 };
 }

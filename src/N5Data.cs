@@ -909,4 +909,167 @@ public class N5Data : MonoBehaviour
         return (data != null);
     }
     
+
+    //==================== 기사 관리 창 ====================//
+    /// <summary>
+    /// Atlases of the manage-panel portraits: special ("sp") knights and the others.
+    /// </summary>
+    public UIAtlas atlasManageKnight;
+    public UIAtlas atlasManageKnightSpecial;
+
+    /// <summary>
+    /// The strongest deployed knight (power at its level), 0 when none is deployed.
+    /// </summary>
+    public int strongestKnightID
+    {
+        get { return GetStrongestOf(N5Inven.Static.GetUnitList(), null, false); }
+    }
+
+    /// <summary>
+    /// The strongest owned knight, deployed or in reserve; 0 when none.
+    /// </summary>
+    public int GetStrongestKnight()
+    {
+        return GetStrongestOf(N5Inven.Static.GetUnitList(), N5Inven.Static.GetUnitListReserve(), false);
+    }
+
+    public int GetStrongestKnightFromSpecial()
+    {
+        return GetStrongestOf(N5Inven.Static.GetUnitList(), N5Inven.Static.GetUnitListReserve(), true);
+    }
+
+    int GetStrongestOf(List<N5Inven.Unit> inList, List<N5Inven.Unit> inList2, bool onlySpecial)
+    {
+        int result = 0;
+        int best = int.MinValue;
+        List<N5Inven.Unit> all = new List<N5Inven.Unit>(inList);
+        if (inList2 != null)
+            all.AddRange(inList2);
+        foreach (N5Inven.Unit unit in all)
+        {
+            if (onlySpecial && IsTypeFromKnightTable("sp", unit.tableID) == false)
+                continue;
+            int power = unit.knightPower;
+            if (power > best)
+            {
+                best = power;
+                result = unit.tableID;
+            }
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Upgrade bonus of the knight at its owned level, in percent of its base power.
+    /// </summary>
+    public int GetPower(int inID)
+    {
+        return GetUpgradePower(GetUpgradeFromKnightTable(inID), N5Inven.Static.GetKnightLevel(inID));
+    }
+
+    /// <summary>
+    /// The list price in the knight's Price_Type currency (0 gold, else gems).
+    /// </summary>
+    public int GetPriceFromKnightTable(int inID)
+    {
+        return GetPriceTypeGoldFromKnightTable(inID) == 0 ? GetPriceGoldFromKnightTable(inID) : GetPriceGemFromKnightTable(inID);
+    }
+
+    /// <summary>
+    /// What buying costs now: gold from req_level2 on, gems below it (as N5Inven.CanBuy).
+    /// </summary>
+    public int GetPrice(int inID)
+    {
+        bool isGold = N5Inven.Static.princessLevel >= GetReqLevelFromKnightTable2(inID);
+        return isGold ? GetPriceGoldFromKnightTable(inID) : GetPriceGemFromKnightTable(inID);
+    }
+
+    public bool IsTypeFromKnightTable(string[] inTypes, int inID)
+    {
+        string strType = dataKnightTable.GetString(inID, "Type");
+        return Array.IndexOf(inTypes, strType) >= 0;
+    }
+
+    /// <summary>
+    /// Sprite of the knight's skill type: icon_skill_number_N.
+    /// </summary>
+    public string GetSkillIcon(int inID)
+    {
+        return "icon_skill_number_" + GetSkillType(inID);
+    }
+
+    /// <summary>
+    /// The skill text with its values at inLevel (-1: the owned level); "" without a skill.
+    /// </summary>
+    public string GetSkillDesc(int inID, int inLevel = -1)
+    {
+        if (GetSkillType(inID) < 1 || GetString(GetSkillDescFromKnightTable(inID)) == null)
+            return "";
+        if (inLevel < 0)
+            inLevel = N5Inven.Static.GetKnightLevel(inID);
+        return GetString(GetSkillDescFromKnightTable(inID), GetSkillValue1(inID, inLevel), GetSkillValue2(inID, inLevel));
+    }
+
+    /// <summary>
+    /// The first skill value at the owned level as a rate ("12%"); "" without a skill.
+    /// </summary>
+    public string GetSkillDescRate(int inID)
+    {
+        if (GetSkillType(inID) < 1)
+            return "";
+        return GetSkillValue1(inID, N5Inven.Static.GetKnightLevel(inID)) + "%";
+    }
+
+    public UIAtlas GetManageKnightAtlasFromTable(int inID)
+    {
+        return IsTypeFromKnightTable("sp", inID) ? atlasManageKnightSpecial : atlasManageKnight;
+    }
+
+    /// <summary>
+    /// Suffix of the sprites that differ by the selected language.
+    /// </summary>
+    public string nationPostfix
+    {
+        get
+        {
+            switch (languageSelected)
+            {
+                case SystemLanguage.Korean: return "kr";
+                case SystemLanguage.Japanese: return "jp";
+                case SystemLanguage.Chinese: return "cn";
+                default: return "en";
+            }
+        }
+    }
+
+    public string GetNationCommon()
+    {
+        return "common_" + nationPostfix;
+    }
+
+    //==================== 대포 (cannonNo = slot + 1) ====================//
+    public int GetCannonDrumDefenceLevel(int inCannonNo, int inDefault)
+    {
+        int[] levels = N5Config.Static.arrayCannonDrumDefenceLevel;
+        return (inCannonNo >= 1 && inCannonNo <= levels.Length) ? levels[inCannonNo - 1] : inDefault;
+    }
+
+    public string GetCannonDrumDegenceIconFromTable(int inLevel)
+    {
+        return "icon_cannon_drum_defence_" + inLevel;
+    }
+
+    public string GetCannonIconFromCannonTable(int inCannonNo)
+    {
+        return "icon_knight_cannon_" + inCannonNo;
+    }
+
+    /// <summary>
+    /// Arrangement type of the cannon: 0 plus, 1 credit, 2 fast, 3 bomb.
+    /// </summary>
+    public int GetCannonSkillTypeFromTable(int inCannonNo)
+    {
+        int[] types = N5Config.Static.arrayCannonSkillType;
+        return (inCannonNo >= 1 && inCannonNo <= types.Length) ? types[inCannonNo - 1] : 0;
+    }
 }

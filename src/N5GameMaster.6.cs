@@ -209,6 +209,14 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		}
 		return result;
 	}
+
+	/// <summary>
+	/// The strongest special knight moved to the first inventory slot; the new order is saved.
+	/// </summary>
+	void SwapKnightCallback()
+	{
+		N5Application.Static.SaveGameRecent();
+	}
 	
 	/// <summary>
 	/// This builds one pooled list item per knight and spreads the work across several frames so
@@ -543,8 +551,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 				listItemKnight.lblUserKnightPower.transform.Find("icon_digit_4").gameObject.SetActive(false);
 				printf1(listItemKnight.lblUserKnightPower.transform.parent.parent.gameObject.name + " -> 가로(width)=" + (listItemKnight.lblUserKnightPower.transform.parent.GetComponent<UIGrid>().cellWidth * 3)  );
 			}
-			listItemKnight.portrait.spriteName = N5Data.Static.GetPortraitFromKnightTable(unitID);
-			listItemKnight.icon_special_knight_pocket_1 = N5Data.Static.GetIcon(unitID);
+			listItemKnight.portrait.spriteName = N5Data.Static.GetIconFromKnightTable(unitID);
+			listItemKnight.icon_special_knight_pocket_1 = N5Data.Static.GetIconFromKnightTable(unitID);
 			listItemKnight.lblOutline.text = listItemKnight.lblSkillWords.text;
 			bool isSegment = (N5Data.Static.IsTypeFromKnightTable(new string[]{ "p1", "p2", "p3", "do", "kyaya", "mikaha", "haha", "haruko", "ena", "asuna", "maden", "minken", "touya", "misoho", "mitsusato", "hikari", "misaki", "ayane", "elea", "rarua", "nene", "huyue", "yumitilia", "lunia", "knight_sc", "knight_sd", "knight_se", "knight_sf", "knight_sg", "knight_sh", "knight_si", "knight_sj", "knight_sk", "knight_sl", "knight_sm" }, unitID) == true);
 			bool isGachaSpecial = (N5Data.Static.IsTypeFromKnightTable(new string[]{ "sp0" }, unitID) == true);
@@ -883,7 +891,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 	IEnumerator CoroutineDisplayCannonball(N5Inven.Cannon inCannon)
 	{
 		int delayCount = N5Config.Static.displayKnightPrefabPerFrameCount;
-		int ballCount = N5Config.Static.numBallsPerCannon;
+		int ballCount = N5Config.Static.cannonCannonballHaveMax;
 		Debug.Log("ballCount : " + ballCount);
 		
 		for (int i = 0; i < ballCount; ++i)
@@ -946,7 +954,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 				int level = inCannon.knights[i].level;
 				// The ball level indexes the power array. A level beyond the array's length
 				// throws.
-				int power = N5Config.Static.arrayCannonBallPowerFromLevel[level];
+				int power = N5Config.Static.arrayCannonBallDamageFromLevel[level];
 				uiData.spritePower.atlasValue = power;
 				
 				int arrangeType = N5Data.Static.GetCannonSkillTypeFromTable(inCannon.cannonSlot + 1);

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Linq;
 using Ds;
-using LsUtil;
 
 public partial class N5GameMaster : LsState<N5GameMaster.q> {
 

@@ -25,6 +25,35 @@ public class N5Inven : MonoBehaviour
             this.tableID = inTableId;
            
         }
+
+        /// <summary>
+        /// Displayed level: the upgrade level + 1 (1 for a knight never upgraded).
+        /// </summary>
+        public int level
+        {
+            get { return N5Inven.Static.GetKnightLevel(this.tableID) + 1; }
+        }
+
+        /// <summary>
+        /// The upgrade level (0 = base), as used by the power and skill tables.
+        /// </summary>
+        public int GetLevel()
+        {
+            return N5Inven.Static.GetKnightLevel(this.tableID);
+        }
+
+        public int knightPower
+        {
+            get { return N5Data.Static.GetPowerFromKnightTable(this.tableID, this.GetLevel()); }
+        }
+
+        /// <summary>
+        /// The first skill value at the knight's upgrade level.
+        /// </summary>
+        public int GetSkillValue()
+        {
+            return N5Data.Static.GetSkillValue1(this.tableID, this.GetLevel());
+        }
     }
 
     public class Cannon
@@ -48,6 +77,44 @@ public class N5Inven : MonoBehaviour
         {
             return this.listCannonBall;
         }
+
+        /// <summary>
+        /// One entry per ball place (cannonCannonballHaveMax): the cannon's balls, then empty
+        /// level-0 places.
+        /// </summary>
+        public List<CannonBall> knights
+        {
+            get
+            {
+                List<CannonBall> result = new List<CannonBall>(this.listCannonBall);
+                while (result.Count < N5Config.Static.cannonCannonballHaveMax)
+                {
+                    result.Add(new CannonBall(0));
+                }
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// Whether a knight is arranged at ball place inIndex for a limited time. Balls here
+        /// are permanent, so no place is ever arranged.
+        /// </summary>
+        public bool IsArranged(int inIndex)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Damage of the ball at place inIndex, 0 for an empty place.
+        /// </summary>
+        public int GetCombatPower(int inIndex)
+        {
+            if (inIndex < 0 || inIndex >= this.listCannonBall.Count)
+            {
+                return 0;
+            }
+            return this.listCannonBall[inIndex].power;
+        }
     }
 	
     public class CannonBall
@@ -62,6 +129,23 @@ public class N5Inven : MonoBehaviour
         {
             this.level = inLevel;
 
+        }
+
+        public int power
+        {
+            get
+            {
+                int[] damage = N5Config.Static.arrayCannonBallDamageFromLevel;
+                return damage[Mathf.Clamp(this.level, 0, damage.Length - 1)];
+            }
+        }
+
+        /// <summary>
+        /// Seconds left of a timed arrangement; balls are permanent, so always 0.
+        /// </summary>
+        public float remainTime
+        {
+            get { return 0f; }
         }
 
     }
@@ -433,7 +517,7 @@ public class N5Inven : MonoBehaviour
     {       
         float temp = 0.0f;
         float averageMobCountForStage = N5Data.Static.GetAverageMobCountByStep(inStage, 10);
-        if (typeOfMob == N5UnitBlock.Type.MOB)
+        if (typeOfMob == N5UnitBlock.Type.NORMAL)
         {
             temp = (float)N5Config.Static.baseKillPoint * inWave;
         }
@@ -529,4 +613,69 @@ public class N5Inven : MonoBehaviour
     void OnDestroy()
     { 
     }    
+
+    public bool HasSpecialKnight()
+    {
+        return this.listUnit.Exists(unit => N5Data.Static.IsTypeFromKnightTable("sp", unit.tableID))
+            || this.listUnitReserve.Exists(unit => N5Data.Static.IsTypeFromKnightTable("sp", unit.tableID));
+    }
+
+    /// <summary>
+    /// Puts a unit of knightId at inSlot of the active list: swapped inside the list, or
+    /// exchanged with the unit there when it comes from reserve. Calls back when a swap happened.
+    /// </summary>
+    public void SwapKnightSlot(int inSlot, int knightId, System.Action callback)
+    {
+        if (inSlot < 0 || inSlot >= this.listUnit.Count)
+        {
+            return;
+        }
+        int index = this.listUnit.FindIndex(unit => unit.tableID == knightId);
+        if (index >= 0)
+        {
+            Unit temp = this.listUnit[inSlot];
+            this.listUnit[inSlot] = this.listUnit[index];
+            this.listUnit[index] = temp;
+        }
+        else
+        {
+            index = this.listUnitReserve.FindIndex(unit => unit.tableID == knightId);
+            if (index < 0)
+            {
+                return;
+            }
+            Unit temp = this.listUnit[inSlot];
+            this.listUnit[inSlot] = this.listUnitReserve[index];
+            this.listUnitReserve[index] = temp;
+        }
+        if (callback != null)
+        {
+            callback();
+        }
+    }
+
+    /// <summary>
+    /// A knight is offered once the princess reaches its display level.
+    /// </summary>
+    public bool CanDisplay(int knightId)
+    {
+        return this.princessLevel >= N5Data.Static.GetDisplayLevelKnight(knightId);
+    }
+
+    /// <summary>
+    /// Copies of the knight owned, deployed and in reserve.
+    /// </summary>
+    public int GetKnightCount(int knightId)
+    {
+        return this.listUnit.FindAll(unit => unit.tableID == knightId).Count
+            + this.listUnitReserve.FindAll(unit => unit.tableID == knightId).Count;
+    }
+
+    /// <summary>
+    /// A cannon's level is the number of balls it holds (0 for no cannon).
+    /// </summary>
+    public int GetCannonLevel(Cannon inCannon)
+    {
+        return inCannon == null ? 0 : inCannon.GetBallList().Count;
+    }
 }

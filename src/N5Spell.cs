@@ -7,7 +7,7 @@ using System.Collections;
 public class N5Spell : LsState<N5Spell.SpellState>
 {	
 	public enum SpellState { READY, ACTIVE, END, DEACTIVE }
-	public enum Type { METHO, SPEAR_TRAP, HEAL, FIREBALL, END }
+	public enum Type { METHO, SPEAR_TRAP, HEAL, FIREBALL, TIME_STOP, END }
 	
 	public Type		typeSpell;	
 	public float	duration = 2.0f;

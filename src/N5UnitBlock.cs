@@ -516,7 +516,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
         imageHP.fillAmount = (float)health / (float)healthBackup;
     }
 
-    public void DisplayDamageDigit(int inDamage, float inTime)
+    public void DisplayDamageDigit(int inDamage, float inTime = 1.0f)
     {
         foreach (var item in arrayDamageDigit)
         {

@@ -1,0 +1,130 @@
+// The host's commands: runs frames, presses controls by handler name, feeds touches and keys, prints the screen.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+	public static partial class Host
+	{
+		public const float Frame = 1f / 60f;
+
+		/// <summary>Registers the scenes and opens the lobby, as the player's start does.</summary>
+		public static void Boot()
+		{
+			RegisterScenes();
+			EngineHost.LoadScene("S0_Lobby");
+		}
+
+		public static string Run(string line)
+		{
+			string[] p = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			if (p.Length == 0 || p[0].StartsWith("#"))
+				return null;
+			switch (p[0])
+			{
+				case "wait": Wait(Num(p[1])); return null;
+				case "click": return Click(p[1], p.Length > 2 ? string.Join(" ", p, 2, p.Length - 2) : null);
+				case "swipe": Swipe(Num(p[1]), Num(p[2]), Num(p[3]), Num(p[4]), Num(p[5])); return null;
+				case "key": Key(p[1]); return null;
+				case "screen": return Screen();
+				default: return "unknown command " + p[0] + "\n";
+			}
+		}
+
+		static float Num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+		public static void Wait(float seconds)
+		{
+			for (int i = 0, n = Math.Max(1, (int)Math.Round(seconds / Frame)); i < n; i++)
+				EngineHost.Step(Frame);
+		}
+
+		/// <summary>Presses the control wired to handler NAME: the active component declaring that public method.</summary>
+		public static string Click(string name, string arg = null)
+		{
+			foreach (MonoBehaviour mb in Components<MonoBehaviour>())
+			{
+				MethodInfo m = mb.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.Instance);
+				if (m == null || !mb.isActiveAndEnabled)
+					continue;
+				ParameterInfo[] ps = m.GetParameters();
+				object[] values = ps.Length == 0 ? null : new object[] { Convert.ChangeType(arg, ps[0].ParameterType, CultureInfo.InvariantCulture) };
+				m.Invoke(mb, values);
+				return null;
+			}
+			return "no control " + name + "\n";
+		}
+
+		/// <summary>A touch from (x1,y1) to (x2,y2) in screen pixels over the given seconds, then lifted.</summary>
+		public static void Swipe(float x1, float y1, float x2, float y2, float seconds)
+		{
+			int steps = Math.Max(1, (int)Math.Round(seconds / Frame));
+			Vector2 last = new Vector2(x1, y1);
+			Touch(last, Vector2.zero, TouchPhase.Began);
+			for (int i = 1; i <= steps; i++)
+			{
+				Vector2 at = Vector2.Lerp(new Vector2(x1, y1), new Vector2(x2, y2), i / (float)steps);
+				Touch(at, at - last, at == last ? TouchPhase.Stationary : TouchPhase.Moved);
+				last = at;
+			}
+			Touch(last, Vector2.zero, TouchPhase.Ended);
+		}
+
+		static void Touch(Vector2 at, Vector2 delta, TouchPhase phase)
+		{
+			Touch t = new Touch();
+			t.fingerId = 0;
+			t.position = at;
+			t.deltaPosition = delta;
+			t.phase = phase;
+			t.tapCount = 1;
+			EngineHost.SetTouches(t);
+			EngineHost.Step(Frame);
+		}
+
+		public static void Key(string name)
+		{
+			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+			EngineHost.SetKey(key, true);
+			EngineHost.Step(Frame);
+			EngineHost.SetKey(key, false);
+			EngineHost.Step(Frame);
+		}
+
+		/// <summary>Every active Text as "path: text", then every other active Image, RawImage or Button as "path", then "--".</summary>
+		public static string Screen()
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (Text t in Components<Text>())
+				if (t.enabled && !string.IsNullOrEmpty(t.text))
+					sb.Append(Path(t.transform)).Append(": ").Append(t.text.Replace("\n", " / ")).Append('\n');
+			foreach (Graphic g in Components<Graphic>())
+				if (g.enabled && (g is Image || g is RawImage) && g.GetComponent<Text>() == null && g.GetComponent<Button>() == null)
+					sb.Append(Path(g.transform)).Append('\n');
+			foreach (Button b in Components<Button>())
+				sb.Append(Path(b.transform)).Append(b.interactable ? "" : " (disabled)").Append('\n');
+			return sb.Append("--\n").ToString();
+		}
+
+		/// <summary>Live components of T on active objects, in hierarchy order.</summary>
+		public static List<T> Components<T>() where T : Component
+		{
+			List<T> all = new List<T>();
+			foreach (GameObject root in EngineHost.RootObjects())
+				if (root && root.activeSelf)
+					foreach (T c in root.GetComponentsInChildren<T>(false))
+						all.Add(c);
+			return all;
+		}
+
+		public static string Path(Transform t)
+		{
+			return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+		}
+	}
+}

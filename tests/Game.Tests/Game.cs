@@ -1,0 +1,55 @@
+// Shared start for the tests: a fresh engine, a PlayerPrefs file of the test's own, and the example's scenes.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Example;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	public abstract class Game : IDisposable
+	{
+		protected readonly string prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+
+		protected Game()
+		{
+			PlayerPrefs.FilePath = prefsFile;
+			EngineHost.ResetAll();
+		}
+
+		/// <summary>Starts the game as a player does: the lobby, then the frames of the given seconds.</summary>
+		protected void Start(float seconds = 2f)
+		{
+			Host.Boot();
+			Host.Wait(seconds);
+		}
+
+		/// <summary>Quits and starts again on the same PlayerPrefs file.</summary>
+		protected void Restart(float seconds = 2f)
+		{
+			EngineHost.ResetAll();
+			Start(seconds);
+		}
+
+		protected static string Screen() { return Host.Screen(); }
+
+		protected static void Click(string name, string arg = null)
+		{
+			Assert.Null(Host.Click(name, arg));
+		}
+
+		protected static bool Logged(string part)
+		{
+			return EngineHost.LogLines.Any(l => l.Contains(part));
+		}
+
+		public void Dispose()
+		{
+			EngineHost.ResetAll();
+			File.Delete(prefsFile);
+		}
+	}
+}
