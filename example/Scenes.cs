@@ -91,14 +91,14 @@ namespace Example
 			lobby.buttonLeaderboard = Ui<Button>("Leaderboard", canvas);
 			lobby.buttonAchievement = Ui<Button>("Achievement", canvas);
 			lobby.textVersion = Label("Version", canvas);
-			lobby.canvasSetting = Obj("Setting", canvas, false);
+			lobby.canvasSetting = Obj("SettingPanel", canvas, false);
 			lobby.textSettingMusic = Label("Music", lobby.canvasSetting);
 			Ui<Button>("Language", lobby.canvasSetting);
 			Ui<Button>("Logout", lobby.canvasSetting);
 			Ui<Button>("Close", lobby.canvasSetting);
-			lobby.canvasLanguage = Obj("Language", canvas, false);
+			lobby.canvasLanguage = Obj("LanguagePanel", canvas, false);
 			Label("Title", lobby.canvasLanguage, "Language");
-			lobby.canvasPromotion = Obj("Promotion", canvas, false);
+			lobby.canvasPromotion = Obj("PromotionPanel", canvas, false);
 			lobby.rawIamgePromotion = Ui<RawImage>("Image", lobby.canvasPromotion);
 		}
 
