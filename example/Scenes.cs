@@ -14,6 +14,7 @@ namespace Example
 		{
 			global = BuildGlobal();
 			EngineHost.RegisterScene("S0_Lobby", BuildLobby);
+			EngineHost.RegisterScene("S2_Play", BuildPlay);
 		}
 
 		public static GameObject Obj(string name, GameObject parent = null, bool active = true)

@@ -45,6 +45,8 @@ public class N5DataConfig : XMLParserIf
                 this.Parse(www.text);
 
                 isActiveGame= GetAttributeINT("ROOT", "active") > 0;
+                if (!isActiveGame)
+                    LsEventListener.Broadcast("EVENT_DEACTIVE_APP");
 
                 version = GetAttributeSTRING("ROOT", "store_version");
                 string versionLocal = "6.3(73)".Replace(".", string.Empty);

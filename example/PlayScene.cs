@@ -1,0 +1,201 @@
+// The play scene S2_Play: field (camera, ground, walls, tile grid, spawn point), the game master with its
+// enemy force and spells, the pools, and the canvas with the start, game and popup roots.
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+	public static partial class Host
+	{
+		/// <summary>Left-top corner of the 6x10 tile grid (tiles of 4), the player's spawn point and the camera's pivot.</summary>
+		public static readonly Vector3 LeftTop = new Vector3(-12f, 0f, 40f), PlayerSpawn = new Vector3(0f, 0f, -4f), FieldCentre = new Vector3(0f, 0f, 16f);
+
+		static N5GameMaster gm;
+
+		static void BuildPlay()
+		{
+			Starter("SceneStarter");
+			SceneManager(N5SceneManager.Scene.S2_PLAY);
+			Obj("Pool").AddComponent<LsObjectPool>().arrayPrefab = PlayPrefabs();
+			Obj("ListPool").AddComponent<N5PoolManager>();
+			Obj("StaticObjects").AddComponent<N5StaticObjectManager>();
+			BuildField();
+			GameObject game = Obj("Game");
+			gm = game.AddComponent<N5GameMaster>();
+			N5EnemyForce force = game.AddComponent<N5EnemyForce>();
+			force.leftTop = Obj("LeftTop").transform;
+			force.leftTop.position = LeftTop;
+			game.AddComponent<N5SpellManager>();
+			game.AddComponent<N5SpellMetho>().typeSpell = N5Spell.Type.METHO;
+			game.AddComponent<N5SpellSpearTrap>().typeSpell = N5Spell.Type.SPEAR_TRAP;
+			game.AddComponent<N5SpellHeal>().typeSpell = N5Spell.Type.HEAL;
+			for (int i = 1; i <= 6; i++)
+				Label("text_knight_cannon_slot_price_" + i, game);
+			gm.transformSpawnPlayer = Obj("PlayerSpawn").transform;
+			gm.transformSpawnPlayer.position = PlayerSpawn;
+			gm.arrayLevelGrahpic = new GameObject[] { Obj("Theme0"), Obj("Theme1", null, false) };
+			gm.arrayLevelFoothold = new Texture[] { new Texture2D(1, 1), new Texture2D(1, 1) };
+			GameObject cannons = Obj("CannonSlots");
+			gm.arrayTransformCannon = new Transform[3];
+			for (int i = 0; i < 3; i++)
+			{
+				gm.arrayTransformCannon[i] = Obj("Slot" + i, cannons).transform;
+				gm.arrayTransformCannon[i].position = PlayerSpawn + new Vector3(-8f + 8f * i, 0f, -2f);
+			}
+			BuildCanvas();
+		}
+
+		/// <summary>Camera over the field, ground plane, the four walls (the near one lands knights).</summary>
+		static void BuildField()
+		{
+			GameObject cam = Obj("MainCamera");
+			cam.tag = "MainCamera";
+			cam.AddComponent<Camera>().fieldOfView = 12f;
+			OrbitCamera orbit = cam.AddComponent<OrbitCamera>();
+			orbit.target = Obj("CameraTarget").transform;
+			orbit.target.position = FieldCentre;
+			GameObject ground = Obj("Ground");
+			ground.layer = LayerMask.NameToLayer("ground");
+			Wall("WallLeft", new Vector3(LeftTop.x - 1f, 2f, 16f), new Vector3(2f, 8f, 60f), "wall");
+			Wall("WallRight", new Vector3(-LeftTop.x + 1f, 2f, 16f), new Vector3(2f, 8f, 60f), "wall");
+			Wall("WallFar", new Vector3(0f, 2f, LeftTop.z + 1f), new Vector3(30f, 8f, 2f), "wall_far");
+			Wall("WallNear", new Vector3(0f, 2f, PlayerSpawn.z - 3f), new Vector3(30f, 8f, 2f), "wall").AddComponent<N5CollideWallNear>();
+		}
+
+		static GameObject Wall(string name, Vector3 position, Vector3 size, string layer)
+		{
+			GameObject go = Obj(name);
+			go.layer = LayerMask.NameToLayer(layer);
+			go.transform.position = position;
+			go.AddComponent<BoxCollider>().size = size;
+			go.AddComponent<N5CollideWall>();
+			return go;
+		}
+
+		/// <summary>Sets the game master's field NAME to value.</summary>
+		static T Set<T>(string name, T value)
+		{
+			typeof(N5GameMaster).GetField(name).SetValue(gm, value);
+			return value;
+		}
+
+		/// <summary>A UI object with component T as the game master's field NAME.</summary>
+		static T Put<T>(string field, GameObject parent, string name, bool active = true) where T : Component
+		{
+			return Set(field, Ui<T>(name, parent, active));
+		}
+
+		static Text Text(string field, GameObject parent, string name, string text = "")
+		{
+			Text t = Put<Text>(field, parent, name);
+			t.text = text;
+			return t;
+		}
+
+		static GameObject Root(string field, GameObject parent, string name, bool active = false)
+		{
+			return Set(field, Obj(name, parent, active));
+		}
+
+		static void BuildCanvas()
+		{
+			GameObject ui = Obj("UI");
+			gm.canvasRoot = ui.AddComponent<RectTransform>();
+			GameObject top = Root("topRoot", ui, "Top", true);
+			GameObject bottom = Root("bottomRoot", ui, "Bottom", true);
+			GameObject start = Root("startRoot", ui, "Start");
+			GameObject play = Root("gameRoot", ui, "Game");
+			Text("textVersion", ui, "Version");
+
+			Image goldBG = Put<Image>("imageGoldBG", top, "GoldBG");
+			gm.transformGold = Text("textGold", goldBG.gameObject, "Gold").transform;
+			Text("textHaveGemInGame", top, "Gem");
+			Text("textPrincessLevel", top, "Level");
+			Text("textExpCurrent", top, "Exp");
+			Text("textExpTarget", top, "ExpMax");
+			Put<Image>("imageGaugeExp", top, "ExpBar");
+
+			Text("textHave", bottom, "Knights");
+			Text("textHaveSlash", bottom, "Slash", "/");
+			Text("textHaveMax", bottom, "KnightsMax");
+
+			Put<Image>("imageGameLogo", start, "Logo");
+			Put<Image>("imageGameLogoKorean", start, "LogoKorean");
+			Text("textBest", start, "BestWave");
+			Text("textPrincessLevelStart", start, "PrincessLevel");
+			Text("textHaveGem", start, "Gem");
+			Text("textHaveGold", start, "Gold");
+			Text("textWatchAdReward", Put<Button>("buttonWatchAd", start, "WatchAd").gameObject, "Reward");
+			Put<Button>("buttonContinue", start, "Continue", false);
+			Put<Button>("buttonShopGem", start, "ShopGem");
+			Put<Button>("buttonKnightManage", start, "KnightManage");
+			Ui<Button>("Start", start);
+			Ui<Button>("Setting", start);
+
+			Text("textWave", play, "Wave");
+			Text("textLine", play, "Line");
+			Text("textWaveLineCurrent", play, "LineCurrent");
+			Text("textWaveLineEnd", play, "LineEnd");
+			Text("textPricessHP", play, "PrincessHP");
+			Text("textPricessHPMax", play, "PrincessHPMax");
+			Put<Image>("imagePricessHP", play, "PrincessHPBar");
+			Put<Image>("imageMobMoveTimer", play, "MoveTimer");
+			Put<Image>("imageTimerMark", play, "TimerMark");
+			Put<Image>("imageTimerMarkRed", play, "TimerMarkRed", false);
+			Root("objectTimerHurryUp", play, "HurryUp").AddComponent<TweenScale>();
+			Put<Button>("buttonPause", play, "Pause");
+			Text("textHaveGoldInGame", play, "Gold");
+			gm.scoreRoot = Obj("Score", play).transform;
+			Put<Image>("imageReady", play, "Ready", false);
+			Put<Image>("imageGameStart", play, "GameStart", false).gameObject.AddComponent<LsUIFadein>();
+			Put<Image>("imageGameOver", play, "GameOver", false);
+			Put<Image>("imageMsgGood", play, "Good", false);
+			Put<Image>("imageMsgNice", play, "Nice", false);
+			Put<Image>("imageWarningMobApproach", play, "Warning", false).gameObject.AddComponent<TweenAlpha>();
+			for (int i = 1; i <= 3; i++)
+			{
+				Button skill = Put<Button>("buttonSkill" + i, play, "Skill" + i);
+				skill.gameObject.AddComponent<TweenScale>();
+				Text("textSkill" + i, skill.gameObject, "Cost");
+				Text("textSkillPower" + i, skill.gameObject, "Power");
+			}
+			Put<Image>("imageTileChange", ui, "TileChange", false);
+			Root("tileChangeBonus", ui, "TileChangeBonus");
+
+			Root("eventPopupRoot", ui, "Event");
+			Put<RawImage>("rawImagePopup", gm.eventPopupRoot, "Image");
+			GameObject arrive = Root("rootArrivePopup", ui, "NewArrive");
+			gm.arrayArrivePopup = new GameObject[3];
+			gm.arrayToggleNewArriveNoPopup = new Toggle[3];
+			for (int i = 0; i < 3; i++)
+			{
+				gm.arrayArrivePopup[i] = Obj("Arrive" + (i + 1), arrive, false);
+				gm.arrayToggleNewArriveNoPopup[i] = Ui<Toggle>("NoPopup", gm.arrayArrivePopup[i]);
+			}
+			GameObject restart = Root("canvasRestart", ui, "Restart");
+			restart.AddComponent<N5UIPopup>();
+			Label("Message", restart, "Restart from the first wave?");
+			Ui<Button>("OK", restart);
+			Ui<Button>("Cancel", restart);
+			Root("knightArriveTip", ui, "KnightArriveTip").AddComponent<TweenPosition>();
+			Root("bossAlertRoot", ui, "BossAlert");
+			Put<Image>("imageBossAlert", gm.bossAlertRoot, "Boss");
+			foreach (string name in new[] { "pauseRoot", "clearRoot", "resultRoot", "levelupRoot", "storeGemRoot", "storeGoldRoot", "exitRoot", "exitRootWithCross", "canvasSetting", "knightObject", "tipObject" })
+				Root(name, ui, char.ToUpper(name[0]) + name.Substring(1).Replace("Root", "")).AddComponent<N5UIPopup>();
+
+			// every other reference of the game master: an inactive holder keeps them off the screen
+			GameObject hidden = Obj("Hidden", ui, false);
+			foreach (FieldInfo f in typeof(N5GameMaster).GetFields(BindingFlags.Public | BindingFlags.Instance))
+			{
+				if (f.IsDefined(typeof(HideInInspector), true) || f.GetValue(gm) != null)
+					continue;
+				if (f.FieldType == typeof(GameObject))
+					f.SetValue(gm, Obj(f.Name, hidden, false));
+				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(RectTransform) && f.FieldType != typeof(Transform))
+					f.SetValue(gm, Obj(f.Name, hidden).AddComponent(f.FieldType));
+			}
+		}
+	}
+}
