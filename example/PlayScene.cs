@@ -19,8 +19,8 @@ namespace Example
 			Starter("SceneStarter");
 			SceneManager(N5SceneManager.Scene.S2_PLAY);
 			Obj("Pool").AddComponent<LsObjectPool>().arrayPrefab = PlayPrefabs();
-			Obj("ListPool").AddComponent<N5PoolManager>();
-			Obj("StaticObjects").AddComponent<N5StaticObjectManager>();
+			N5PoolManager lists = Obj("ListPool").AddComponent<N5PoolManager>();
+			N5StaticObjectManager statics = Obj("StaticObjects").AddComponent<N5StaticObjectManager>();
 			BuildField();
 			GameObject game = Obj("Game");
 			gm = game.AddComponent<N5GameMaster>();
@@ -45,6 +45,10 @@ namespace Example
 				gm.arrayTransformCannon[i].position = PlayerSpawn + new Vector3(-8f + 8f * i, 0f, -2f);
 			}
 			BuildCanvas();
+			GameObject content = Obj("Content", gm.knightObject);
+			statics.tableKnightListItem = content.AddComponent<UIGrid>();
+			lists.pooledItemKnight = ListRow<N5UIListItemKnight>("KnightRow", content);
+			lists.pooledItemCannonball = ListRow<N5UIListItemCannonball>("CannonballRow", content);
 		}
 
 		/// <summary>Camera over the field, ground plane, the four walls (the near one lands knights).</summary>

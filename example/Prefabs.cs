@@ -96,3 +96,48 @@ namespace Example
 		}
 	}
 }
+namespace Example
+{
+	public static partial class Host
+	{
+		/// <summary>An inactive list row template (ListItemUIData and the row component T) with the three skill slots and the digit labels the list code walks.</summary>
+		static T ListRow<T>(string name, GameObject content) where T : ListItemBase
+		{
+			GameObject row = Obj(name, content, false);
+			ListItemUIData data = row.AddComponent<ListItemUIData>();
+			T item = row.AddComponent<T>();
+			data.arraySelectedPuch = new Transform[3];
+			data.arraySelectedBg = new UISprite[3];
+			data.arraySelectedIcon = new UISprite[3];
+			data.arraySelectedText = new Text[3];
+			data.bg_skill_content_background_new = new UISprite[3];
+			for (int i = 0; i < 3; i++)
+			{
+				GameObject slot = Obj("Skill" + i, row);
+				data.arraySelectedPuch[i] = slot.transform;
+				data.arraySelectedBg[i] = slot.AddComponent<UISprite>();
+				data.arraySelectedIcon[i] = Ui<UISprite>("Icon", slot);
+				data.arraySelectedText[i] = Label("Desc", slot);
+				data.bg_skill_content_background_new[i] = Ui<UISprite>("New", slot);
+			}
+			data.textPower = DigitLabel(row, "icon_digit_12");
+			N5UIListItemKnight knight = item as N5UIListItemKnight;
+			if (knight != null)
+			{
+				knight.lblUserKnightPower = DigitLabel(row, "icon_digit_4");
+				knight.skillContent = Obj("SkillContent", row, false);
+				knight.skillContent.AddComponent<N5Content.ManageArtifact>();
+			}
+			return item;
+		}
+
+		static LScmDigitLabel DigitLabel(GameObject row, string digit)
+		{
+			GameObject grid = Obj("PowerGrid", Obj("Power", row));
+			grid.AddComponent<UIGrid>();
+			LScmDigitLabel label = Ui<LScmDigitLabel>("Digits", grid);
+			Obj(digit, label.gameObject);
+			return label;
+		}
+	}
+}
