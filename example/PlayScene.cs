@@ -170,6 +170,7 @@ namespace Example
 
 			Root("eventPopupRoot", ui, "Event");
 			Put<RawImage>("rawImagePopup", gm.eventPopupRoot, "Image");
+			Ui<Button>("Close", gm.eventPopupRoot);
 			GameObject arrive = Root("rootArrivePopup", ui, "NewArrive");
 			gm.arrayArrivePopup = new GameObject[3];
 			gm.arrayToggleNewArriveNoPopup = new Toggle[3];
@@ -177,6 +178,8 @@ namespace Example
 			{
 				gm.arrayArrivePopup[i] = Obj("Arrive" + (i + 1), arrive, false);
 				gm.arrayToggleNewArriveNoPopup[i] = Ui<Toggle>("NoPopup", gm.arrayArrivePopup[i]);
+				Label("Title", gm.arrayArrivePopup[i], "New knights have arrived!");
+				Ui<Button>("Close", gm.arrayArrivePopup[i]);
 			}
 			GameObject restart = Root("canvasRestart", ui, "Restart");
 			restart.AddComponent<N5UIPopup>();

@@ -153,8 +153,8 @@ public class LsAdHelper : MonoBehaviour
     }
 
 	/// <summary>
-	/// A fresh interstitial is requested right away so the next show has one loading; both stored
-	/// callbacks then get true.
+	/// A fresh interstitial is requested right away so the next show has one loading; the stored
+	/// close callback then gets true.
 	/// </summary>
 	void EventAdmobClosed(object sender, EventArgs args)
 	{
@@ -162,9 +162,6 @@ public class LsAdHelper : MonoBehaviour
 
 		if (callbackAdmobClosed != null)
 			callbackAdmobClosed(true);
-		
-		if (callbackPlayAds != null)
-			callbackPlayAds(true);
 	}
 	/// <summary>
 	/// Clearing the flag lets the next RequestAdmob start a new load.

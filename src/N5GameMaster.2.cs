@@ -536,7 +536,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 
         EVENT_REFRESH_UI();
 
-        StartCoroutine("CoruotineEffectAddGem", N5Config.Static.storeGemNumberProductFree);
+        StartCoroutine("CoruotineEffectAddGem", addGem);
 
         needUpdateSkillButton = true;
         LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", new object[] { SOUND_FX.COIN_GET });

@@ -415,7 +415,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		// The gem reward is saved at once, independent of the review flag save above.
 		N5Inven.Static.haveGem += N5Config.Static.reviewRewardGem;
     N5Application.Static.Save();
-		StartCoroutine("CoroutineEffectAddGold", N5Config.Static.reviewRewardGem);
+		StartCoroutine("CoruotineEffectAddGem", N5Config.Static.reviewRewardGem);
 		PlayEffectTextScaleByNGUITween(Vector3.one, textHaveGemInGame);
 		EVENT_REFRESH_UI();
 	}
@@ -854,7 +854,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		// is actually shared.
 		N5Inven.Static.haveGem += N5Config.Static.shareRewardGem;
 		N5Application.Static.Save();
-		StartCoroutine("CoroutineEffectAddGold", N5Config.Static.shareRewardGem);
+		StartCoroutine("CoruotineEffectAddGem", N5Config.Static.shareRewardGem);
 		PlayEffectTextScaleByNGUITween(Vector3.one, textHaveGemInGame);
 		EVENT_REFRESH_UI();
 	}

@@ -533,7 +533,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q> {
         // so later effects have an unscaled value to return to.
         originalLocalScaleGold = textGold.transform.localScale;
         originalLocalScaleAttack = textHave.transform.localScale;
-        originalLocalScaleWave = textWave.transform.localScale;
+        originalLocalScaleAlert = textWave.transform.localScale;
         originalLocalScaleAdReward = textAdWatchReward.transform.localScale;
 
         // Both components are looked up on this same GameObject, and each is null if it is not

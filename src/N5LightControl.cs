@@ -75,7 +75,7 @@ public class N5LightControl : MonoBehaviour
                 this.lightMain.shadows = LightShadows.None;
             }
 
-            LsEventListener.Broadcast("EVENT_ENABLE_RT_SHADOW", inEnable);
+            LsEventListener.Broadcast("EVENT_CHANGED_RTSHADOW_OPTION", inEnable);
 
             foreach (var t in arrayTiles)
             {

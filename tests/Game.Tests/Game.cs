@@ -14,6 +14,11 @@ namespace Game.Tests
 	{
 		protected readonly string prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
 
+		static Game()
+		{
+			Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + ConfigServer.Port);
+		}
+
 		protected Game()
 		{
 			PlayerPrefs.FilePath = prefsFile;
