@@ -103,6 +103,15 @@ namespace Example
 			return Set(field, Obj(name, parent, active));
 		}
 
+		/// <summary>Game master fields whose name holds the first string go under the popup root named by the second.</summary>
+		static readonly string[][] PopupFields = {
+			new[] { "Levelup", "levelupRoot" }, new[] { "Clear", "clearRoot" }, new[] { "Result", "resultRoot" },
+			new[] { "StoreGem", "storeGemRoot" }, new[] { "StoreGold", "storeGoldRoot" }, new[] { "Backup", "canvasSetting" },
+			new[] { "Restore", "canvasSetting" }, new[] { "toggle", "canvasSetting" }, new[] { "KnightManage", "knightObject" },
+			new[] { "Cannon", "knightObject" }, new[] { "KnightDisplay", "knightObject" }, new[] { "GC", "rootGC" },
+			new[] { "GetSpecial", "animGetSpecial" }, new[] { "UpgradeDone", "animUpgradeDone" }, new[] { "KnightSpecialDetail", "knightSpecialDetail" },
+			new[] { "ReviewMessage", "reviewRoot" }, new[] { "BackupMessage", "backupMessageRoot" } };
+
 		static void BuildCanvas()
 		{
 			GameObject ui = Obj("UI");
@@ -113,9 +122,10 @@ namespace Example
 			GameObject play = Root("gameRoot", ui, "Game");
 			Text("textVersion", ui, "Version");
 
+			foreach (string name in new[] { "pauseRoot", "clearRoot", "resultRoot", "levelupRoot", "storeGemRoot", "storeGoldRoot", "exitRoot", "exitRootWithCross", "canvasSetting", "knightObject" })
+				Root(name, ui, char.ToUpper(name[0]) + name.Substring(1).Replace("Root", "")).AddComponent<N5UIPopup>();
 			Image goldBG = Put<Image>("imageGoldBG", top, "GoldBG");
 			gm.transformGold = Text("textGold", goldBG.gameObject, "Gold").transform;
-			Text("textHaveGemInGame", top, "Gem");
 			Text("textPrincessLevel", top, "Level");
 			Text("textExpCurrent", top, "Exp");
 			Text("textExpTarget", top, "ExpMax");
@@ -135,7 +145,8 @@ namespace Example
 			Put<Button>("buttonContinue", start, "Continue", false);
 			Put<Button>("buttonShopGem", start, "ShopGem");
 			Put<Button>("buttonKnightManage", start, "KnightManage");
-			Ui<Button>("Start", start);
+			Ui<Button>("Restart", start);
+			gm.prefabCanvasPlay = BuildLoading();
 			Ui<Button>("Setting", start);
 
 			Text("textWave", play, "Wave");
@@ -150,7 +161,8 @@ namespace Example
 			Put<Image>("imageTimerMarkRed", play, "TimerMarkRed", false);
 			Root("objectTimerHurryUp", play, "HurryUp").AddComponent<TweenScale>();
 			Put<Button>("buttonPause", play, "Pause");
-			Text("textHaveGoldInGame", play, "Gold");
+			Text("textHaveGemInGame", play, "Gem");
+			Text("textHaveGoldInGame", gm.pauseRoot, "Gold");
 			gm.scoreRoot = Obj("Score", play).transform;
 			Put<Image>("imageReady", play, "Ready", false);
 			Put<Image>("imageGameStart", play, "GameStart", false).gameObject.AddComponent<LsUIFadein>();
@@ -189,19 +201,57 @@ namespace Example
 			Root("knightArriveTip", ui, "KnightArriveTip").AddComponent<TweenPosition>();
 			Root("bossAlertRoot", ui, "BossAlert");
 			Put<Image>("imageBossAlert", gm.bossAlertRoot, "Boss");
-			foreach (string name in new[] { "pauseRoot", "clearRoot", "resultRoot", "levelupRoot", "storeGemRoot", "storeGoldRoot", "exitRoot", "exitRootWithCross", "canvasSetting", "knightObject", "tipObject" })
-				Root(name, ui, char.ToUpper(name[0]) + name.Substring(1).Replace("Root", "")).AddComponent<N5UIPopup>();
 
-			// every other reference of the game master: an inactive holder keeps them off the screen
+			Label("Title", gm.clearRoot, "Wave clear!");
+			Put<Button>("buttonClearNext", gm.clearRoot, "Next");
+			Put<Button>("buttonClearOK", gm.clearRoot, "OK");
+			Put<Button>("buttonClearWatchAd", gm.clearRoot, "WatchAd");
+			Label("Title", gm.resultRoot, "Game over");
+			Text("textResultStageNo", gm.resultRoot, "Wave");
+			Text("textResultStageNoBest", gm.resultRoot, "BestWave");
+			Ui<Button>("Home", gm.resultRoot);
+			Put<Button>("buttonLeaderboardResult", gm.resultRoot, "Leaderboard");
+			Label("Title", gm.pauseRoot, "Paused");
+			Ui<Button>("Exit", gm.pauseRoot);
+			Label("Title", gm.exitRoot, "Quit the game?");
+			Ui<Button>("OK", gm.exitRoot);
+			Ui<Button>("Cancel", gm.exitRoot);
+			Label("Title", gm.levelupRoot, "Level up!");
+			string[] desc = { "Meteor power up", "Spear power up", "More knights can join", "Princess HP up" };
+			for (int i = 0; i < 4; i++)
+				Text("textLevelupDesc" + (i + 1), gm.levelupRoot, "Desc" + (i + 1), desc[i]);
+			string[] levelup = { "Next", "Level", "ValueSkill1", "Meteor", "ValueSkill1Next", "MeteorNext", "ValueSkill2", "Spear", "ValueSkill2Next", "SpearNext", "Have", "Knights", "HaveMax", "KnightsMax", "Health", "HP" };
+			for (int i = 0; i < levelup.Length; i += 2)
+				Text("textLevelup" + levelup[i], gm.levelupRoot, levelup[i + 1]);
+			Put<Image>("imageLevelupValueSkill1Arrow", gm.levelupRoot, "MeteorUp");
+			Put<Image>("imageLevelupValueSkill2Arrow", gm.levelupRoot, "SpearUp");
+			Ui<Button>("TouchToClose", gm.levelupRoot);
+			gm.arrayTipOnClear = new Image[3];
+			for (int i = 0; i < 3; i++)
+				Label("Text", (gm.arrayTipOnClear[i] = Ui<Image>("Tip" + (i + 1), gm.clearRoot, false)).gameObject, "Tip: aim at the walls to hit the rows behind.");
+			GameObject tip = Root("tipObject", ui, "Tip");
+			tip.AddComponent<RectTransform>();
+			Put<Image>("imagetipFinger", tip, "Finger");
+			Put<Image>("imagetipTouch", tip, "Touch");
+			Put<Image>("imagetipDrag", tip, "Drag");
+			Put<Image>("imagetipFire", tip, "Fire");
+			// every other reference of the game master: objects as hidden roots of the canvas, components under their popup or an inactive holder
 			GameObject hidden = Obj("Hidden", ui, false);
 			foreach (FieldInfo f in typeof(N5GameMaster).GetFields(BindingFlags.Public | BindingFlags.Instance))
 			{
 				if (f.IsDefined(typeof(HideInInspector), true) || f.GetValue(gm) != null)
 					continue;
+				GameObject parent = f.FieldType == typeof(GameObject) ? ui : hidden;
+				foreach (string[] rule in PopupFields)
+				{
+					UnityEngine.Object root = f.Name.Contains(rule[0]) && !f.Name.Contains("Leaderboard") ? (UnityEngine.Object)typeof(N5GameMaster).GetField(rule[1]).GetValue(gm) : null;
+					if (root != null)
+						parent = root is Component ? ((Component)root).gameObject : (GameObject)root;
+				}
 				if (f.FieldType == typeof(GameObject))
-					f.SetValue(gm, Obj(f.Name, hidden, false));
+					f.SetValue(gm, Obj(f.Name, parent, false));
 				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(RectTransform) && f.FieldType != typeof(Transform))
-					f.SetValue(gm, Obj(f.Name, hidden).AddComponent(f.FieldType));
+					f.SetValue(gm, Obj(f.Name, parent).AddComponent(f.FieldType));
 			}
 		}
 	}

@@ -126,7 +126,10 @@ namespace Example
 			{
 				knight.lblUserKnightPower = DigitLabel(row, "icon_digit_4");
 				knight.skillContent = Obj("SkillContent", row, false);
-				knight.skillContent.AddComponent<N5Content.ManageArtifact>();
+				N5Content.ManageArtifact artifact = knight.skillContent.AddComponent<N5Content.ManageArtifact>();
+				artifact.creditKnight = Ui<N5UIListItemKnight>("Credit", knight.skillContent, false);
+				artifact.speedKnight = Ui<N5UIListItemKnight>("Speed", knight.skillContent, false);
+				artifact.poisonKnight = Ui<N5UIListItemKnight>("Poison", knight.skillContent, false);
 			}
 			return item;
 		}

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (WWW): real HTTP GET through HttpClient (honouring http_proxy) and file://, run in the background; yield-able until done.
+// Stand-in for the Unity engine (WWW): real HTTP GET through HttpClient (honouring http_proxy) and file://, started in the background; the first look at it waits for the answer (at most the 5 s timeout), since the host's frames run in virtual time.
 using System;
 using System.IO;
 using System.Net;
@@ -24,6 +24,7 @@ namespace UnityEngine
 		});
 
 		readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
+		readonly Task m_Task;
 		volatile bool m_Done;
 		string m_Error;
 		byte[] m_Bytes = new byte[0];
@@ -32,7 +33,7 @@ namespace UnityEngine
 		public WWW(string url)
 		{
 			this.url = url;
-			Task.Run(() => Fetch(url));
+			m_Task = Task.Run(() => Fetch(url));
 		}
 
 		async Task Fetch(string u)
@@ -56,11 +57,11 @@ namespace UnityEngine
 			m_Done = true;
 		}
 
-		public bool isDone { get { return m_Done; } }
-		public override bool keepWaiting { get { return !m_Done; } }
+		public bool isDone { get { m_Task.Wait(); return m_Done; } }
+		public override bool keepWaiting { get { return !isDone; } }
 		public float progress { get { return m_Done ? 1f : 0f; } }
-		public string error { get { return m_Done ? m_Error : null; } }
-		public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
+		public string error { get { return isDone ? m_Error : null; } }
+		public byte[] bytes { get { return isDone ? m_Bytes : new byte[0]; } }
 		public string text
 		{
 			get
