@@ -39,6 +39,33 @@ namespace Game.Tests
 			Start(seconds);
 		}
 
+		/// <summary>From the lobby's Play through the loading canvas to the play scene's start screen.</summary>
+		protected void Play()
+		{
+			Start();
+			Click("ON_CLICK_PLAY");
+			Host.Wait(6f);
+			Assert.Equal(N5GameMaster.q.IDLE, N5GameMaster.Static.GetState());
+		}
+
+		/// <summary>A run from the configured first wave, waited until the game is on (the first run plays the shooting tip first).</summary>
+		protected void Run()
+		{
+			Play();
+			Click("ON_CLICK_RESTART");
+			Click("ON_CLICK_RESTART_OK");
+			for (int i = 0; i < 40 && N5GameMaster.Static.GetState() != N5GameMaster.q.ON_GAME; i++)
+				Host.Wait(0.5f);
+			Assert.Equal(N5GameMaster.q.ON_GAME, N5GameMaster.Static.GetState());
+		}
+
+		/// <summary>A shot straight ahead from the player, then the frames of the given seconds.</summary>
+		protected static void Shoot(float seconds = 4f, float toX = 360f)
+		{
+			Host.Swipe(360, 300, toX, 600, 0.5f);
+			Host.Wait(seconds);
+		}
+
 		protected static string Screen() { return Host.Screen(); }
 
 		protected static void Click(string name, string arg = null)
