@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -44,20 +45,69 @@ namespace Example
 				EngineHost.Step(Frame);
 		}
 
-		/// <summary>Presses the control wired to handler NAME: the active component declaring that public method.</summary>
+		/// <summary>Toggles wired by the scenes to their handler, by handler name, with the other toggles of their group.</summary>
+		static readonly Dictionary<string, Toggle[]> toggles = new Dictionary<string, Toggle[]>();
+
+		/// <summary>A toggle whose change calls handler; pressing one of a group switches the others off, as a ToggleGroup does.</summary>
+		public static void WireToggle(Toggle toggle, string name, UnityEngine.Events.UnityAction<bool> handler, params Toggle[] others)
+		{
+			toggle.onValueChanged.AddListener(handler);
+			toggles[name] = new[] { toggle }.Concat(others).ToArray();
+		}
+
+		/// <summary>Presses the control wired to handler NAME, inside a frame: a wired toggle is switched on (or to ARG), otherwise the active component declaring that public method gets the call.</summary>
 		public static string Click(string name, string arg = null)
 		{
+			Toggle[] group;
+			if (toggles.TryGetValue(name, out group) && group[0] && group[0].isActiveAndEnabled)
+			{
+				bool on = arg == null || bool.Parse(arg);
+				EngineHost.Step(Frame, () =>
+				{
+					foreach (Toggle other in group.Skip(1))
+						if (on && other) other.isOn = false;
+					group[0].isOn = on;
+				});
+				return null;
+			}
 			foreach (MonoBehaviour mb in Components<MonoBehaviour>())
 			{
-				MethodInfo m = mb.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.Instance);
-				if (m == null || !mb.isActiveAndEnabled)
+				if (!mb.isActiveAndEnabled)
 					continue;
+				MethodInfo m = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == (arg == null ? 0 : 1));
+				if (m == null)
+					continue;
+				if (arg == null && !Pressable(mb, name))
+					return "control " + name + " is disabled\n";
 				ParameterInfo[] ps = m.GetParameters();
 				object[] values = ps.Length == 0 ? null : new object[] { Convert.ChangeType(arg, ps[0].ParameterType, CultureInfo.InvariantCulture) };
-				m.Invoke(mb, values);
+				EngineHost.Step(Frame, () => m.Invoke(mb, values));
 				return null;
 			}
 			return "no control " + name + "\n";
+		}
+
+		/// <summary>The buttons whose handler the game enables and disables, by handler name.</summary>
+		static readonly Dictionary<string, string[]> buttons = new Dictionary<string, string[]>
+		{
+			{ "ON_CLICK_STORE_GEM_FREE", new[] { "buttonStoreGemWatchAd", "buttonStoreGoldWatchAd" } }, { "ON_CLICK_SETTING_LOGOUT", new[] { "buttonLogout" } },
+			{ "ON_CLICK_LEADERBOARD", new[] { "buttonLeaderboardResult", "buttonLeaderboard" } }, { "ON_CLICK_ACHIEVEMENT", new[] { "buttonAchievement" } },
+			{ "ON_CLICK_KNIGHT_DELETE", new[] { "buttonKnightManageDelete" } }, { "ON_CLICK_CLEAR_GEM_FREE", new[] { "buttonClearWatchAd" } },
+			{ "ON_CLICK_Skill1", new[] { "buttonSkill1" } }, { "ON_CLICK_Skill2", new[] { "buttonSkill2" } }, { "ON_CLICK_Skill3", new[] { "buttonSkill3" } },
+			{ "ON_CLICK_SETTING_CLOSE", new[] { "buttonSettingClose" } }, { "ON_CLICK_SETTING_BACKUP", new[] { "buttonDatabakcup" } },
+			{ "ON_CLICK_SETTING_RESTORE", new[] { "buttonDataRestore" } }, { "ON_CLICK_KNIGHT_UPGRADE_DONE_CONFIRM", new[] { "buttonCloseUpgradeDone" } },
+			{ "ON_CLICK_STORE_GEM", new[] { "buttonShopGem" } }, { "ON_CLICK_KNIGHT_MANAGE", new[] { "buttonKnightManage" } },
+		};
+
+		/// <summary>False when the handler's buttons that are on screen are all disabled: a player can't press them.</summary>
+		static bool Pressable(MonoBehaviour mb, string name)
+		{
+			string[] fields;
+			if (!buttons.TryGetValue(name, out fields))
+				return true;
+			List<Button> shown = fields.Select(f => mb.GetType().GetField(f)).Where(f => f != null).Select(f => f.GetValue(mb) as Button)
+				.Where(b => b && b.gameObject.activeInHierarchy).ToList();
+			return shown.Count == 0 || shown.Any(b => b.interactable);
 		}
 
 		/// <summary>A touch from (x1,y1) to (x2,y2) in screen pixels over the given seconds, then lifted.</summary>

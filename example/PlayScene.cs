@@ -32,7 +32,7 @@ namespace Example
 			game.AddComponent<N5SpellSpearTrap>().typeSpell = N5Spell.Type.SPEAR_TRAP;
 			game.AddComponent<N5SpellHeal>().typeSpell = N5Spell.Type.HEAL;
 			for (int i = 1; i <= 6; i++)
-				Label("text_knight_cannon_slot_price_" + i, game);
+				Label("text_knight_cannon_slot_price_" + i, game).enabled = false; // the cannon list enables the owned slots' labels
 			gm.transformSpawnPlayer = Obj("PlayerSpawn").transform;
 			gm.transformSpawnPlayer.position = PlayerSpawn;
 			gm.arrayLevelGrahpic = new GameObject[] { Obj("Theme0"), Obj("Theme1", null, false) };
@@ -45,10 +45,50 @@ namespace Example
 				gm.arrayTransformCannon[i].position = PlayerSpawn + new Vector3(-8f + 8f * i, 0f, -2f);
 			}
 			BuildCanvas();
-			GameObject content = Obj("Content", gm.knightObject);
-			statics.tableKnightListItem = content.AddComponent<UIGrid>();
-			lists.pooledItemKnight = ListRow<N5UIListItemKnight>("KnightRow", content);
-			lists.pooledItemCannonball = ListRow<N5UIListItemCannonball>("CannonballRow", content);
+			statics.tableKnightListItem = Obj("Content", gm.knightObject).AddComponent<UIGrid>();
+			// rows go under their template's parent (the knight or the cannon view), not under the grid the list build clears
+			lists.pooledItemKnight = ListRow<N5UIListItemKnight>("KnightRow", gm.rootKnightView);
+			lists.pooledItemCannonball = ListRow<N5UIListItemCannonball>("CannonballRow", gm.rootCannonballView);
+			Ui<Button>("Buy", lists.pooledItemCannonball.gameObject);
+			Ui<Button>("Upgrade", lists.pooledItemCannonball.gameObject);
+			gm.arrayButtonCannonSlot = new Button[3];
+			for (int i = 0; i < 3; i++)
+			{
+				Button slot = gm.arrayButtonCannonSlot[i] = Ui<Button>("CannonSlot" + i, gm.rootCannonballView);
+				slot.gameObject.AddComponent<Image>();
+				slot.gameObject.AddComponent<UISprite>();
+				Label("Damage", slot.gameObject).enabled = false;
+			}
+			N5UIDialogUpgrade upgrade = gm.dialogUpgrade = Ui<N5UIDialogUpgrade>("DialogUpgrade", gm.knightObject, false);
+			upgrade.textName = Label("Name", upgrade.gameObject);
+			upgrade.textLevel = Label("Level", upgrade.gameObject);
+			upgrade.textPower = Label("Power", upgrade.gameObject);
+			upgrade.textPowerNext = Label("PowerNext", upgrade.gameObject);
+			upgrade.textSkillDesc = Label("Skill", upgrade.gameObject);
+			upgrade.textSkillDescNext = Label("SkillNext", upgrade.gameObject);
+			upgrade.textCost = Label("Cost", upgrade.gameObject);
+			upgrade.buttonUpgrade = Ui<Button>("Upgrade", upgrade.gameObject);
+			upgrade.rootMaxLevel = Obj("MaxLevel", upgrade.gameObject, false);
+			Ui<Button>("Close", upgrade.gameObject);
+			gm.scrollRectKnightManage.content = Ui<RectTransform>("ScrollContent", gm.scrollRectKnightManage.gameObject);
+			Toggle normal = gm.toggleKnightDisplayNormal = Ui<Toggle>("TabKnight", gm.knightObject);
+			Toggle special = gm.toggleKnightDisplaySpecial = Ui<Toggle>("TabSpecial", gm.knightObject);
+			Toggle cannon = gm.toggleKnightDisplayCannon = Ui<Toggle>("TabCannon", gm.knightObject);
+			normal.isOn = true;
+			WireToggle(normal, "ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_KNIGHT", gm.ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_KNIGHT, special, cannon);
+			WireToggle(special, "ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_SPECIAL", gm.ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_SPECIAL, normal, cannon);
+			WireToggle(cannon, "ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_CANNON", gm.ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_CANNON, normal, special);
+			// the special detail's join-war toggle: the game adds its listener when the detail opens
+			WireToggle(gm.toggleJoinWar, "JOIN_WAR", on => { });
+		}
+
+		/// <summary>What the start screen's Start opens in its place: the two ways to begin a run.</summary>
+		static GameObject BuildCanvasPlay()
+		{
+			GameObject go = EngineHost.CreatePrefab("CanvasPlay");
+			Ui<Button>("Continue", go);
+			Ui<Button>("Restart", go);
+			return go;
 		}
 
 		/// <summary>Camera over the field, ground plane, the four walls (the near one lands knights).</summary>
@@ -62,6 +102,13 @@ namespace Example
 			orbit.target.position = FieldCentre;
 			GameObject ground = Obj("Ground");
 			ground.layer = LayerMask.NameToLayer("ground");
+			GameObject sun = Obj("Light");
+			N5LightControl light = sun.AddComponent<N5LightControl>();
+			light.lightMain = sun.AddComponent<Light>();
+			light.arrayTiles = new[] { ground.AddComponent<MeshRenderer>() };
+			GameObject ambience = Obj("Ambience");
+			ambience.AddComponent<AudioSource>();
+			ambience.AddComponent<N5SoundControl>();
 			Wall("WallLeft", new Vector3(LeftTop.x - 1f, 2f, 16f), new Vector3(2f, 8f, 60f), "wall");
 			Wall("WallRight", new Vector3(-LeftTop.x + 1f, 2f, 16f), new Vector3(2f, 8f, 60f), "wall");
 			Wall("WallFar", new Vector3(0f, 2f, LeftTop.z + 1f), new Vector3(30f, 8f, 2f), "wall_far");
@@ -109,6 +156,8 @@ namespace Example
 			new[] { "StoreGem", "storeGemRoot" }, new[] { "StoreGold", "storeGoldRoot" }, new[] { "Backup", "canvasSetting" },
 			new[] { "Restore", "canvasSetting" }, new[] { "toggle", "canvasSetting" }, new[] { "KnightManage", "knightObject" },
 			new[] { "Cannon", "knightObject" }, new[] { "KnightDisplay", "knightObject" }, new[] { "GC", "rootGC" },
+			new[] { "KnightView", "knightObject" }, new[] { "textKnight", "knightObject" }, new[] { "CannonBuy", "cannonBuyConfirm" },
+			new[] { "animGetSpecial", "rootGC" }, new[] { "animUpgradeDone", "rootGC" }, new[] { "JoinWar", "knightSpecialDetail" },
 			new[] { "GetSpecial", "animGetSpecial" }, new[] { "UpgradeDone", "animUpgradeDone" }, new[] { "KnightSpecialDetail", "knightSpecialDetail" },
 			new[] { "ReviewMessage", "reviewRoot" }, new[] { "BackupMessage", "backupMessageRoot" } };
 
@@ -144,9 +193,9 @@ namespace Example
 			Text("textWatchAdReward", Put<Button>("buttonWatchAd", start, "WatchAd").gameObject, "Reward");
 			Put<Button>("buttonContinue", start, "Continue", false);
 			Put<Button>("buttonShopGem", start, "ShopGem");
-			Put<Button>("buttonKnightManage", start, "KnightManage");
+			Ui<Button>("KnightManage", start);
 			Ui<Button>("Restart", start);
-			gm.prefabCanvasPlay = BuildLoading();
+			gm.prefabCanvasPlay = BuildCanvasPlay();
 			Ui<Button>("Setting", start);
 
 			Text("textWave", play, "Wave");
@@ -161,6 +210,7 @@ namespace Example
 			Put<Image>("imageTimerMarkRed", play, "TimerMarkRed", false);
 			Root("objectTimerHurryUp", play, "HurryUp").AddComponent<TweenScale>();
 			Put<Button>("buttonPause", play, "Pause");
+			Put<Button>("buttonKnightManage", play, "KnightManage");
 			Text("textHaveGemInGame", play, "Gem");
 			Text("textHaveGoldInGame", gm.pauseRoot, "Gold");
 			gm.scoreRoot = Obj("Score", play).transform;
@@ -178,7 +228,14 @@ namespace Example
 				Text("textSkillPower" + i, skill.gameObject, "Power");
 			}
 			Put<Image>("imageTileChange", ui, "TileChange", false);
-			Root("tileChangeBonus", ui, "TileChangeBonus");
+			Label("Title", Root("tileChangeBonus", ui, "TileChangeBonus"), "Bonus wave!");
+			foreach (N5SkeletonAnimator.EVENT fx in new[] { N5SkeletonAnimator.EVENT.NEW_RECORD, N5SkeletonAnimator.EVENT.LEVEL_UP, N5SkeletonAnimator.EVENT.GAIN_GOLD })
+			{
+				N5SkeletonAnimator anim = Ui<N5SkeletonAnimator>("Fx" + fx, ui);
+				anim.typeEvent = fx;
+				anim.duration = 1.5f;
+				Ui<Image>("Effect", anim.gameObject, false);
+			}
 
 			Root("eventPopupRoot", ui, "Event");
 			Put<RawImage>("rawImagePopup", gm.eventPopupRoot, "Image");
@@ -190,6 +247,9 @@ namespace Example
 			{
 				gm.arrayArrivePopup[i] = Obj("Arrive" + (i + 1), arrive, false);
 				gm.arrayToggleNewArriveNoPopup[i] = Ui<Toggle>("NoPopup", gm.arrayArrivePopup[i]);
+				string noPopup = "ON_CLICK_NEW_ARRIVE_NO_POPUP24_0" + (i + 1);
+				N5GameMaster master = gm;
+				WireToggle(gm.arrayToggleNewArriveNoPopup[i], noPopup, on => typeof(N5GameMaster).GetMethod(noPopup).Invoke(master, new object[] { on }));
 				Label("Title", gm.arrayArrivePopup[i], "New knights have arrived!");
 				Ui<Button>("Close", gm.arrayArrivePopup[i]);
 			}
@@ -213,6 +273,8 @@ namespace Example
 			Put<Button>("buttonLeaderboardResult", gm.resultRoot, "Leaderboard");
 			Label("Title", gm.pauseRoot, "Paused");
 			Ui<Button>("Exit", gm.pauseRoot);
+			gm.pauseRoot.AddComponent<N5PauseForGuide>();
+			Ui<Button>("Resume", gm.pauseRoot).gameObject.AddComponent<PauseResume>();
 			Label("Title", gm.exitRoot, "Quit the game?");
 			Ui<Button>("OK", gm.exitRoot);
 			Ui<Button>("Cancel", gm.exitRoot);
@@ -235,6 +297,7 @@ namespace Example
 			Put<Image>("imagetipTouch", tip, "Touch");
 			Put<Image>("imagetipDrag", tip, "Drag");
 			Put<Image>("imagetipFire", tip, "Fire");
+			BuildSetting(ui);
 			// every other reference of the game master: objects as hidden roots of the canvas, components under their popup or an inactive holder
 			GameObject hidden = Obj("Hidden", ui, false);
 			foreach (FieldInfo f in typeof(N5GameMaster).GetFields(BindingFlags.Public | BindingFlags.Instance))
@@ -253,6 +316,119 @@ namespace Example
 				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(RectTransform) && f.FieldType != typeof(Transform))
 					f.SetValue(gm, Obj(f.Name, parent).AddComponent(f.FieldType));
 			}
+			BuildSkillTipsAndStores();
 		}
+
+		/// <summary>What the skill tips, guides and spear mark show; the store buttons and the gem store's front layer.</summary>
+		static void BuildSkillTipsAndStores()
+		{
+			Label("Text", gm.tipSkill1, "Watch an ad for a free meteor!");
+			Ui<Button>("WatchAd", gm.tipSkill1);
+			Label("Text", gm.tipSkill2, "The spear trap hits the column under the princess.");
+			Label("Text", gm.tipSkill3, "Heal the princess with gold.");
+			Label("Text", gm.rootGuideSkillMetho, "Tap the meteor!");
+			Label("Text", gm.rootGuideSkillSpear, "Tap the spear trap!");
+			Label("Text", gm.rootGuideKnightManage, "Sell knights over the limit here.");
+			Label("Text", gm.rootGuideKnightManageButton, "Tap to manage your knights!");
+			Label("Text", gm.tipKnightManage, "Too many knights: some wait in reserve.");
+			Label("Text", gm.tipKnightUpgrade, "Upgrade your knight!");
+			Label("Text", gm.rootGuideCannonManage, "Cannons are ready in the cannon tab!");
+			gm.objectSpearMark.AddComponent<Image>();
+			gm.objectStoreGemFrontLayer.AddComponent<Image>();
+			foreach (string name in new[] { "Buy0", "Buy1", "Buy2", "Buy3", "Close" })
+				Ui<Button>(name, gm.storeGemRoot);
+			Ui<Button>("Close", gm.storeGoldRoot);
+		}
+
+		/// <summary>A toggle whose "Checked" mark shows while it is on.</summary>
+		static Toggle Check(string field, GameObject parent, string name)
+		{
+			Toggle t = Put<Toggle>(field, parent, name);
+			Image mark = Ui<Image>("Checked", t.gameObject);
+			mark.enabled = false;
+			t.graphic = mark;
+			t.onValueChanged.AddListener(on => mark.enabled = on);
+			return t;
+		}
+
+		/// <summary>Switching the toggle on calls the game master's handler NAME.</summary>
+		static void WireCheck(Toggle toggle, string name, Toggle other)
+		{
+			N5GameMaster master = gm;
+			MethodInfo handler = typeof(N5GameMaster).GetMethod(name);
+			WireToggle(toggle, name, on => { if (on) handler.Invoke(master, null); }, other);
+		}
+
+		/// <summary>Settings (sound, quality, language, account, backup) with the backup message and warning; the exit-with-cross, review, invite and share-permission popups.</summary>
+		static void BuildSetting(GameObject ui)
+		{
+			N5GameMaster master = gm;
+			GameObject setting = gm.canvasSetting;
+			Label("Title", setting, "Settings");
+			string[] checks = { "Music", "toggleBGM_On", "On", "toggleBGM_Off", "Off", "Sound", "toggleFxSound_On", "On", "toggleFxSound_Off", "Off", "Quality", "toggleQuality_High", "High", "toggleQuality_Low", "Low" };
+			for (int i = 0; i < checks.Length; i += 5)
+			{
+				GameObject row = Obj(checks[i], setting);
+				Label("Title", row, checks[i]);
+				Toggle on = Check(checks[i + 1], row, checks[i + 2]), off = Check(checks[i + 3], row, checks[i + 4]);
+				WireCheck(on, "ON_CHECK_" + checks[i + 1].Substring(6).ToUpper(), off);
+				WireCheck(off, "ON_CHECK_" + checks[i + 3].Substring(6).ToUpper(), on);
+			}
+			Dropdown language = Put<Dropdown>("dropDownLanguage", setting, "Language");
+			language.captionText = Label("Caption", language.gameObject);
+			language.AddOptions(new System.Collections.Generic.List<string> { "한국어", "English", "中文", "日本語", "Русский", "Español", "Deutsch", "Français", "Português", "Tiếng Việt", "Bahasa Indonesia" });
+			language.onValueChanged.AddListener(index => master.ON_CLICK_SETTING_LANGUAGE());
+			language.gameObject.AddComponent<DropdownPick>();
+			Put<Button>("buttonLogout", setting, "Logout");
+			Button backup = Put<Button>("buttonDatabakcup", setting, "Backup");
+			Put<Image>("imageBackupIOS", backup.gameObject, "IOS");
+			Put<Image>("imageBackupAndroid", backup.gameObject, "Android");
+			Button restore = Put<Button>("buttonDataRestore", setting, "Restore");
+			Put<Image>("imageRestoreIOS", restore.gameObject, "IOS");
+			Put<Image>("imageRestoreAndroid", restore.gameObject, "Android");
+			Put<Button>("buttonSettingClose", setting, "Close");
+			GameObject message = Root("backupMessageRoot", setting, "BackupMessage");
+			Text("textBackupMessage", message, "Message");
+			Ui<Button>("Close", message);
+			GameObject warn = Root("backupWarnRoot", setting, "BackupWarn");
+			Label("Message", warn, "Restoring replaces this game with the backup. Continue?");
+			Ui<Button>("OK", warn);
+			Ui<Button>("Cancel", warn);
+
+			Label("Title", gm.exitRootWithCross, "Quit the game?");
+			Put<RawImage>("rawImageCrossPopup", gm.exitRootWithCross, "Cross");
+			Ui<Button>("OK", gm.exitRootWithCross);
+			Ui<Button>("Cancel", gm.exitRootWithCross);
+			GameObject review = Root("reviewRoot", ui, "Review");
+			Root("reviewIcon", review, "Icon").AddComponent<Image>();
+			Root("reviewOK", review, "OK").AddComponent<Image>();
+			Text("textReviewMessage", review, "Message");
+			Ui<Button>("Go", review);
+			Ui<Button>("NextTime", review);
+			GameObject invite = Root("shareRoot", ui, "Invite");
+			Label("Message", invite, "Share the game with your friends and get gems?");
+			Ui<Button>("Yes", invite);
+			Ui<Button>("No", invite);
+			GameObject permission = Root("knightSharePermission", ui, "SharePermission");
+			Label("Message", permission, "Sharing needs the storage permission.");
+			Ui<Button>("Close", permission);
+		}
+	}
+
+	/// <summary>The player's pick of entry N from a dropdown's list (click PICK N), as the list would set it.</summary>
+	public class DropdownPick : MonoBehaviour
+	{
+		public void PICK(int index)
+		{
+			Dropdown dropdown = GetComponent<Dropdown>();
+			if (dropdown.interactable)
+				dropdown.value = index;
+		}
+	}
+
+	/// <summary>The pause popup's resume button, wired in the scene to hide the popup.</summary>
+	public class PauseResume : MonoBehaviour
+	{
+		public void ON_CLICK_PAUSE_RESUME() { transform.parent.gameObject.SetActive(false); }
 	}
 }

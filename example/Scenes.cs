@@ -50,6 +50,8 @@ namespace Example
 			sound.arrayBGM = Clips((int)SOUND_BGM.end);
 			sound.arrayFx = Clips((int)SOUND_FX.end);
 			go.AddComponent<LsGPGS>();
+			// the Play Console's achievements: the stage and level ids LsGPGS reports to
+			GooglePlayGames.PlayGamesPlatform.DefineAchievements(Array.ConvertAll("CDEFGQRSTJKLM".ToCharArray(), c => "CggInsP2ykIQAhA" + c));
 			go.AddComponent<LsAdHelper>();
 			go.AddComponent<LsIApManager>();
 			EngineHost.FillPlaceholders(go);
@@ -114,8 +116,11 @@ namespace Example
 			loading.canvasUpdate = Obj("Update", go, false);
 			loading.textUpdateTitle = Label("Title", loading.canvasUpdate, "Update");
 			loading.textUpdateDesc = Label("Desc", loading.canvasUpdate, "A new version is available.");
+			Ui<Button>("Yes", loading.canvasUpdate);
+			Ui<Button>("No", loading.canvasUpdate);
 			loading.canvasDeactive = Obj("Deactive", go, false);
 			Label("Message", loading.canvasDeactive, "The game is closed.");
+			Ui<Button>("Quit", loading.canvasDeactive);
 			EngineHost.FillPlaceholders(go);
 			return go;
 		}

@@ -158,9 +158,10 @@ public float maxGuideAngle = 82.5f;
     public int displayKnightSkillValueRate099 = 99;
     public int displayKnightSkillValueRate100 = 100;
     /// <summary>
-    /// Price of the next cannonball of a cannon holding N balls (index N, 0..cannonCannonballHaveMax).
+    /// Price of the next cannonball of a cannon holding N balls (index N, 0..cannonCannonballHaveMax):
+    /// cannonCannonballBuyPrice, and 0 once the cannon is full.
     /// </summary>
-    public int[] arrayCannonPrice = new int[] { 1000, 1000, 1500, 2000, 3000, 4000, 5000, 6500, 8000, 10000, 0 };
+    public int[] arrayCannonPrice = new int[] { 1000, 1000, 1000, 1000, 1000, 1000, 1000, 1000, 1000, 1000, 0 };
     /// <summary>
     /// Per cannon slot: defence-drum level (0 = none) and arrangement type (0 plus, 1 credit, 2 fast, 3 bomb).
     /// </summary>

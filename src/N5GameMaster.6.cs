@@ -56,7 +56,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		// Coroutines are stopped by name, so only a run started by name with the same string is
 		// cancelled before a new build begins.
 		StopCoroutine("CoroutineDelayKnightsPanel");
-		StartCoroutine("CoroutineDelayKnightsPanel", listInven);
+		StartCoroutine("CoroutineRefreshKnightManage", listInven);
 
 		var gameData = N5Application.Static.saveData;
 		// The guide is shown a limited number of times. The counter is saved each time so the
@@ -127,7 +127,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 
 			List<N5Inven.Unit> listInven = N5Inven.Static.GetUnitList();
 			
-			StartCoroutine("CoroutineDelayKnightsPanel", listInven);
+			StartCoroutine("CoroutineRefreshKnightManage", listInven);
 		}
 		Debug.Log("ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_KNIGHT - " + isOn);
 	}
@@ -152,7 +152,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 			
 			List<N5Inven.Unit> listInven = N5Inven.Static.GetUnitList();
 			
-			StartCoroutine("CoroutineDelayKnightsPanel", listInven);
+			StartCoroutine("CoroutineRefreshKnightManage", listInven);
 		}
 		Debug.Log("ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_SPECIAL - " + isOn);
 	}
@@ -177,7 +177,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 
 			List<N5Inven.Unit> listInven = N5Inven.Static.GetUnitList();
 			
-			StartCoroutine("CoroutineDelayKnightsPanel", listInven);
+			StartCoroutine("CoroutineRefreshKnightManage", listInven);
 		}
 		Debug.Log("ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_CANNON - " + isOn);
 	}

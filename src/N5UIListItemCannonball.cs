@@ -15,9 +15,7 @@ public class N5UIListItemCannonball : ListItemBase
 		int count = cannon.GetBallList().Count;
 		if (count >= N5Config.Static.cannonCannonballHaveMax)
 			return;
-		int[] arrayPrice = N5Config.Static.arrayCannonPrice;
-		int price = arrayPrice[Mathf.Clamp(count, 0, arrayPrice.Length - 1)];
-		if (Pay(price))
+		if (Pay(N5Config.Static.cannonCannonballBuyPrice))
 		{
 			N5Inven.Static.AddCannonball(itemId);
 			Done();

@@ -29,8 +29,9 @@ namespace Game.Tests
 		public ConfigServer(Func<string, string> configXml = null, Func<string, string> dataXml = null)
 		{
 			string source = AppContext.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(source, "stubs", "config-server")))
+			while (source != null && !Directory.Exists(Path.Combine(source, "stubs", "config-server")))
 				source = Path.GetDirectoryName(source);
+			source = source ?? Path.GetFullPath(Path.Combine(Path.GetDirectoryName(SourceFile()), "..", ".."));
 			Copy(Path.Combine(source, "stubs", "config-server"), root);
 			Change(Path.Combine(root, "root", "p007", "config.xml"), configXml);
 			Change(Path.Combine(root, "root", "p007", "data.xml"), dataXml);
@@ -41,6 +42,9 @@ namespace Game.Tests
 				catch (SocketException) { Thread.Sleep(50); }
 			}
 		}
+
+		/// <summary>This file's path at build time: the repository is found from it when the build output lies elsewhere.</summary>
+		static string SourceFile([System.Runtime.CompilerServices.CallerFilePath] string path = "") { return path; }
 
 		static void Change(string file, Func<string, string> change)
 		{

@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Example;
 using Xunit;
@@ -22,7 +23,7 @@ namespace Game.Tests
 		protected Game()
 		{
 			PlayerPrefs.FilePath = prefsFile;
-			EngineHost.ResetAll();
+			NewProcess();
 		}
 
 		/// <summary>Starts the game as a player does: the lobby, then the frames of the given seconds.</summary>
@@ -32,10 +33,17 @@ namespace Game.Tests
 			Host.Wait(seconds);
 		}
 
+		/// <summary>As a new start of the program: a fresh engine, and no store left in the IAP manager's static from the old process.</summary>
+		static void NewProcess()
+		{
+			EngineHost.ResetAll();
+			typeof(LsIApManager).GetField("storeController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		}
+
 		/// <summary>Quits and starts again on the same PlayerPrefs file.</summary>
 		protected void Restart(float seconds = 2f)
 		{
-			EngineHost.ResetAll();
+			NewProcess();
 			Start(seconds);
 		}
 

@@ -58,7 +58,13 @@ namespace UnityEngine
 		public static string dataPath { get { return AppContext.BaseDirectory; } }
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
-		public static void Quit() { Debug.Log("Application.Quit"); EngineHost.QuitRequested = true; }
+		/// <summary>The player closes: every object is destroyed (OnDisable, OnDestroy), and the host stops.</summary>
+		public static void Quit()
+		{
+			Debug.Log("Application.Quit");
+			EngineHost.QuitRequested = true;
+			foreach (var r in Engine.Roots()) Engine.DestroyNow(r);
+		}
 		public static void CaptureScreenshot(string filename) { CaptureScreenshot(filename, 1); }
 		public static void CaptureScreenshot(string filename, int superSize)
 		{

@@ -118,8 +118,8 @@ namespace UnityEngine
 			return g;
 		}
 
-		/// <summary>One frame of unscaledDeltaTime seconds.</summary>
-		public static void Step(float unscaledDeltaTime)
+		/// <summary>One frame of unscaledDeltaTime seconds; input (a pressed control) runs in it after Update, as the UI event system does.</summary>
+		public static void Step(float unscaledDeltaTime, Action input = null)
 		{
 			Time.Advance(unscaledDeltaTime);
 			Input.BeginFrame();
@@ -127,6 +127,8 @@ namespace UnityEngine
 			{
 				Engine.RunStarts();
 				Engine.RunUpdates("Update");
+				if (input != null)
+					try { input(); } catch (Exception e) { Engine.LogException(e is System.Reflection.TargetInvocationException && e.InnerException != null ? e.InnerException : e); }
 				Engine.RunCoroutines();
 				Engine.RunInvokes();
 				Physics.Simulate(Time.deltaTime);
