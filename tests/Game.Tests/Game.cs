@@ -56,15 +56,19 @@ namespace Game.Tests
 			Assert.Equal(N5GameMaster.q.IDLE, N5GameMaster.Static.GetState());
 		}
 
-		/// <summary>A run from the configured first wave, waited until the game is on (the first run plays the shooting tip first).</summary>
-		protected void Run()
+		/// <summary>A run from the configured first wave (before: what to do on the start screen first), waited until the player can aim (the first run plays the shooting tip first).</summary>
+		protected void Run(Action before = null)
 		{
 			Play();
+			if (before != null)
+				before();
 			Click("ON_CLICK_RESTART");
 			Click("ON_CLICK_RESTART_OK");
-			for (int i = 0; i < 40 && N5GameMaster.Static.GetState() != N5GameMaster.q.ON_GAME; i++)
-				Host.Wait(0.5f);
-			Assert.Equal(N5GameMaster.q.ON_GAME, N5GameMaster.Static.GetState());
+			N5GameMaster gm = N5GameMaster.Static;
+			for (int i = 0; i < 300 && (!gm.buttonPause.gameObject.activeSelf || gm.tipObject.activeSelf || !gm.enemyForce.CanControlAim()); i++)
+				Host.Wait(0.1f);
+			Host.Wait(1.5f);
+			Assert.True(gm.enemyForce.CanControlAim());
 		}
 
 		/// <summary>A shot straight ahead from the player, then the frames of the given seconds.</summary>

@@ -14,18 +14,6 @@ namespace Game.Tests
 		static N5UnitPlayer Player { get { return GM.playerScript; } }
 
 		/// <summary>A run from the first wave, after the shooting tip, once the monsters are in and the player may aim.</summary>
-		void Begin(Action before = null)
-		{
-			Play();
-			if (before != null)
-				before();
-			Click("ON_CLICK_RESTART");
-			Click("ON_CLICK_RESTART_OK");
-			for (int i = 0; i < 300 && (!GM.buttonPause.gameObject.activeSelf || GM.tipObject.activeSelf || !GM.enemyForce.CanControlAim()); i++)
-				Host.Wait(0.1f);
-			Host.Wait(1.5f);
-			Assert.True(GM.enemyForce.CanControlAim());
-		}
 
 		/// <summary>Frames until the player may aim again (at most the given seconds), closing the level-up panel that pauses the game.</summary>
 		static void Settle(float seconds = 20f)
@@ -89,7 +77,7 @@ namespace Game.Tests
 		[Fact]
 		public void MonstersAppearOnTheGridWithTheirHpAndJails()
 		{
-			Begin(() => N5Data.Static.GetStageDataFrom(1).addKnightSpawnPercent = 100);
+			Run(() => N5Data.Static.GetStageDataFrom(1).addKnightSpawnPercent = 100);
 			List<N5UnitBlock> mobs = Mobs();
 			Assert.Contains(mobs, b => b.name == "ADD_KNIGHT");
 			Assert.True(mobs.Count(b => b.name == "MOB_SLIME") >= 3);
@@ -107,7 +95,7 @@ namespace Game.Tests
 		[Fact]
 		public void ATouchOnTheGroundAimsAndFiresThePartyOneAfterAnother()
 		{
-			Begin();
+			Run();
 			N5Inven.Static.AddUnitDirect(10002);
 			N5Inven.Static.AddUnitDirect(10003);
 			// a touch that leaves the ground cancels; a release off the ground does not fire
@@ -137,7 +125,7 @@ namespace Game.Tests
 		[Fact]
 		public void KnightsBounceHitAndKillMonstersForGold()
 		{
-			Begin();
+			Run();
 			bool hurt = false;
 			for (int i = 0; i < 8 && !(hurt && N5Inven.Static.haveGold > 0); i++)
 			{
@@ -154,7 +142,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheTurnEndsTheMonstersAdvanceAndARecallBringsKnightsBack()
 		{
-			Begin();
+			Run();
 			float front = Mobs().Min(b => b.transform.position.z), back = Mobs().Max(b => b.transform.position.z);
 			Shoot(0.3f, 330);
 			Settle();
@@ -182,7 +170,7 @@ namespace Game.Tests
 		[Fact]
 		public void MonstersAtTheWallHurtThePrincess()
 		{
-			Begin();
+			Run();
 			bool warned = false;
 			for (int i = 0; i < 600 && GM.textPricessHP.text == GM.textPricessHPMax.text; i++)
 			{
@@ -197,7 +185,7 @@ namespace Game.Tests
 		[Fact]
 		public void ABrokenJailFreesAKnightThatJoinsTheParty()
 		{
-			Begin(() => { N5CSVParserStage.Data d = N5Data.Static.GetStageDataFrom(1); d.addKnightSpawnPercent = 100; d.addKnightHp = 1; });
+			Run(() => { N5CSVParserStage.Data d = N5Data.Static.GetStageDataFrom(1); d.addKnightSpawnPercent = 100; d.addKnightHp = 1; });
 			int have = N5Inven.Static.GetUnitList().Count;
 			for (int i = 0; i < 10 && N5Inven.Static.GetUnitList().Count == have; i++)
 			{
@@ -211,7 +199,7 @@ namespace Game.Tests
 		[Fact]
 		public void ClearingTheWaveMovesOnToTheNext()
 		{
-			Begin();
+			Run();
 			for (int i = 0; i < 20 && GM.GetState() == N5GameMaster.q.ON_GAME; i++)
 			{
 				Shoot(0.5f, 300 + (i * 37) % 120);
