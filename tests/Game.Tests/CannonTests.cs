@@ -16,7 +16,7 @@ namespace Game.Tests
 			N5Inven.Static.princessLevel = N5Config.Static.cannonActiveLevel;
 			if (withCannon)
 			{
-				N5Inven.Static.princessLevel = 3; // the level table stops at 5; the cannon is placed at any level
+				//LEVEL
 				N5Inven.Static.AddDefaultCannon(0);
 				N5Inven.Static.GetCannonFromSlot(0).GetBallList()[0].level = 1;
 				N5Application.Static.SaveGameRecent();
@@ -101,6 +101,21 @@ namespace Game.Tests
 			Assert.Equal(N5GameMaster.Static.arrayTransformCannon[0].position, cannon.transform.position);
 			Assert.Contains("CANNON/Damage: 2", Screen());
 			// firing (CoroutineFireCannon) is not asserted yet: see the report
+		}
+
+		[Fact]
+		public void DebugFire()
+		{
+			PlayWith(0, true);
+			Click("ON_CLICK_RESTART");
+			Click("ON_CLICK_RESTART_OK");
+			for (int i = 0; i < 300 && (!N5GameMaster.Static.buttonPause.gameObject.activeSelf || N5GameMaster.Static.tipObject.activeSelf || !N5GameMaster.Static.enemyForce.CanControlAim()); i++)
+				Host.Wait(0.1f);
+			Host.Wait(1.5f);
+			System.Console.Error.WriteLine("DBG before " + N5GameMaster.Static.playerScript.GetState() + " gm " + N5GameMaster.Static.GetState()+ " ef " + N5GameMaster.Static.enemyForce.GetState() + " ts " + Time.timeScale);
+			Host.Swipe(360, 300, 360, 600, 0.5f);
+			for (int i = 0; i < 40; i++) { Host.Wait(0.1f); System.Console.Error.WriteLine("DBG " + i + " " + N5GameMaster.Static.playerScript.GetState() + " balls " + Object.FindObjectsOfType<N5UnitMyBase>().Count(u => u.isCannonball && u.gameObject.activeInHierarchy)); }
+			System.Console.Error.WriteLine(Screen());
 		}
 	}
 }
