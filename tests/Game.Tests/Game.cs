@@ -13,7 +13,9 @@ namespace Game.Tests
 {
 	public abstract class Game : IDisposable
 	{
-		protected readonly string prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+		/// <summary>A folder of the test's own: the PlayerPrefs file, and beside it the saved games and the shared screenshot.</summary>
+		protected readonly string folder = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
+		protected string prefsFile { get { return Path.Combine(folder, "prefs.txt"); } }
 
 		static Game()
 		{
@@ -22,6 +24,7 @@ namespace Game.Tests
 
 		protected Game()
 		{
+			Directory.CreateDirectory(folder);
 			PlayerPrefs.FilePath = prefsFile;
 			NewProcess();
 		}
@@ -93,7 +96,8 @@ namespace Game.Tests
 		public void Dispose()
 		{
 			EngineHost.ResetAll();
-			File.Delete(prefsFile);
+			if (Directory.Exists(folder))
+				Directory.Delete(folder, true);
 		}
 	}
 }

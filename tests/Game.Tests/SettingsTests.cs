@@ -8,23 +8,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	public class SettingsTests : Game, IDisposable
+	public class SettingsTests : Game
 	{
-		// the saved-game slot lives beside the PlayerPrefs file, so each test gets a folder of its own
-		readonly string folder = Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid().ToString("N"));
-
-		public SettingsTests()
-		{
-			PlayerPrefs.FilePath = Path.Combine(folder, "prefs.txt");
-		}
-
-		public new void Dispose()
-		{
-			base.Dispose();
-			if (Directory.Exists(folder))
-				Directory.Delete(folder, true);
-		}
-
 		static bool MusicPlaying()
 		{
 			return N5SoundManager.Static.GetComponents<AudioSource>().Any(a => a.isPlaying && a.loop);

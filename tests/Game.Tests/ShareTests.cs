@@ -8,23 +8,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	public class ShareTests : Game, IDisposable
+	public class ShareTests : Game
 	{
-		// the shared screenshot lands in the external storage beside the PlayerPrefs file: a folder per test
-		readonly string folder = Path.Combine(Path.GetTempPath(), "share-" + Guid.NewGuid().ToString("N"));
-
-		public ShareTests()
-		{
-			PlayerPrefs.FilePath = Path.Combine(folder, "prefs.txt");
-		}
-
-		public new void Dispose()
-		{
-			base.Dispose();
-			if (Directory.Exists(folder))
-				Directory.Delete(folder, true);
-		}
-
 		[Fact]
 		public void ShareWritesTheScreenshotAndSendsItsIntent()
 		{
