@@ -42,7 +42,7 @@ namespace Example
 			for (int i = 0; i < 3; i++)
 			{
 				gm.arrayTransformCannon[i] = Obj("Slot" + i, cannons).transform;
-				gm.arrayTransformCannon[i].position = PlayerSpawn + new Vector3(-8f + 8f * i, 0f, -2f);
+				gm.arrayTransformCannon[i].position = PlayerSpawn + new Vector3(-8f + 8f * i, 0f, 0f); // in line with the player: 2 behind it (z -6) a ball touches the near wall and lands at once
 			}
 			BuildCanvas();
 			statics.tableKnightListItem = Obj("Content", gm.knightObject).AddComponent<UIGrid>();

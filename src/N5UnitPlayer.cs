@@ -521,7 +521,6 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
 
     void FireCannons()
     {
-        System.Console.Error.WriteLine("DBG FireCannons " + N5Inven.Static.GetCannonList().Count + " dic " + dicCannon.Count);
         foreach (N5Inven.Cannon cannon in N5Inven.Static.GetCannonList())
         {
             GameObject cannonObject;
@@ -539,7 +538,6 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
         foreach (N5Inven.CannonBall ball in inListBall)
         {
             yield return new WaitForSeconds(N5Config.Static.cannonAttackSpeed);
-            System.Console.Error.WriteLine("DBG ball " + retreatRequested + " " + m_State + " " + (bool)inCannon);
             if (retreatRequested || !OnShot() || !inCannon)
                 break;
 
@@ -558,7 +556,6 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
             unit.SetSpeedUp(speedupOn);
             unit.Fire(direction);
             listFired.Add(unit);
-            System.Console.Error.WriteLine("DBG fired " + unit.name + " " + unit.transform.position + " " + direction + " active " + unit.gameObject.activeInHierarchy);
         }
         cannonFiring--;
     }

@@ -16,7 +16,6 @@ namespace Game.Tests
 			N5Inven.Static.princessLevel = N5Config.Static.cannonActiveLevel;
 			if (withCannon)
 			{
-				//LEVEL
 				N5Inven.Static.AddDefaultCannon(0);
 				N5Inven.Static.GetCannonFromSlot(0).GetBallList()[0].level = 1;
 				N5Application.Static.SaveGameRecent();
@@ -49,6 +48,9 @@ namespace Game.Tests
 			Assert.Equal(4900, N5Inven.Static.haveGold);
 			Assert.NotNull(N5Inven.Static.GetCannonFromSlot(0));
 			Assert.Contains("KnightObject/textKnightNumberTotal: 10", Screen());
+			Assert.Null(CannonObject());
+			Click("ON_CLICK_KNIGHT_CONFIRM");
+			Assert.Equal(N5GameMaster.Static.arrayTransformCannon[0].position, CannonObject().transform.position);
 		}
 
 		[Fact]
@@ -88,34 +90,65 @@ namespace Game.Tests
 			Assert.Contains("CannonSlot0/Damage: " + damage, Screen());
 		}
 
-		[Fact]
-		public void TheCannonStandsAtItsSlotInTheRun()
+		static GameObject CannonObject()
 		{
-			PlayWith(0, true);
-			Click("ON_CLICK_RESTART");
-			Click("ON_CLICK_RESTART_OK");
-			for (int i = 0; i < 300 && (!N5GameMaster.Static.buttonPause.gameObject.activeSelf || N5GameMaster.Static.tipObject.activeSelf || !N5GameMaster.Static.enemyForce.CanControlAim()); i++)
-				Host.Wait(0.1f);
-			Host.Wait(1.5f);
-			GameObject cannon = Object.FindObjectsOfType<Transform>().First(t => t.name.StartsWith("CANNON") && !t.name.StartsWith("CANNONBALL")).gameObject;
-			Assert.Equal(N5GameMaster.Static.arrayTransformCannon[0].position, cannon.transform.position);
-			Assert.Contains("CANNON/Damage: 2", Screen());
-			// firing (CoroutineFireCannon) is not asserted yet: see the report
+			Transform cannon = Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name.StartsWith(N5UnitPlayer.constPrefabCannon) && !t.name.StartsWith(N5UnitPlayer.constPrefabCannonball) && t.gameObject.activeInHierarchy);
+			return cannon ? cannon.gameObject : null;
 		}
 
 		[Fact]
-		public void DebugFire()
+		public void TheCannonStandsAtItsSlotAndItsBallHitsAMonster()
 		{
 			PlayWith(0, true);
 			Click("ON_CLICK_RESTART");
 			Click("ON_CLICK_RESTART_OK");
-			for (int i = 0; i < 300 && (!N5GameMaster.Static.buttonPause.gameObject.activeSelf || N5GameMaster.Static.tipObject.activeSelf || !N5GameMaster.Static.enemyForce.CanControlAim()); i++)
+			N5GameMaster gm = N5GameMaster.Static;
+			for (int i = 0; i < 300 && (!gm.buttonPause.gameObject.activeSelf || gm.tipObject.activeSelf || !gm.enemyForce.CanControlAim()); i++)
 				Host.Wait(0.1f);
 			Host.Wait(1.5f);
-			System.Console.Error.WriteLine("DBG before " + N5GameMaster.Static.playerScript.GetState() + " gm " + N5GameMaster.Static.GetState()+ " ef " + N5GameMaster.Static.enemyForce.GetState() + " ts " + Time.timeScale);
+			Vector3 slot = gm.arrayTransformCannon[0].position;
+			Assert.Equal(slot, CannonObject().transform.position);
+			Assert.Contains("CANNON/Damage: 2", Screen());
+			int damage = N5Config.Static.arrayCannonBallDamageFromLevel[1];
+			var hp = new System.Collections.Generic.Dictionary<N5UnitBlock, int>();
+			bool left = false, hit = false;
 			Host.Swipe(360, 300, 360, 600, 0.5f);
-			for (int i = 0; i < 40; i++) { Host.Wait(0.1f); System.Console.Error.WriteLine("DBG " + i + " " + N5GameMaster.Static.playerScript.GetState() + " balls " + Object.FindObjectsOfType<N5UnitMyBase>().Count(u => u.isCannonball && u.gameObject.activeInHierarchy)); }
-			System.Console.Error.WriteLine(Screen());
+			for (int f = 0; f < 300 && !hit; f++)
+			{
+				foreach (N5UnitBlock b in Object.FindObjectsOfType<N5UnitBlock>().Where(b => b.gameObject.activeInHierarchy))
+				{
+					int now = int.Parse(b.textHP.text), before;
+					hit |= hp.TryGetValue(b, out before) && before - now == damage;
+					hp[b] = now;
+				}
+				left |= Object.FindObjectsOfType<N5UnitMyBase>().Any(u => u.isCannonball && u.gameObject.activeInHierarchy && u.transform.position.z > slot.z + 4f);
+				Host.Wait(Host.Frame);
+			}
+			Assert.True(left);
+			Assert.True(hit);
+		}
+
+		[Fact]
+		public void TheCannonIsPlacedAgainAfterARestore()
+		{
+			PlayWith(0, true);
+			Click("ON_CLICK_SETTING");
+			Click("ON_CLICK_SETTING_BACKUP");
+			Host.Wait(0.5f);
+			Click("ON_CLICK_SETTING_BACKUP_CLOSE");
+			Host.Wait(5f);
+			N5Inven.Static.GetCannonList().Clear();
+			N5Application.Static.Save();
+			Restart();
+			Click("ON_CLICK_PLAY");
+			Host.Wait(6f);
+			Assert.Null(CannonObject());
+			Click("ON_CLICK_SETTING");
+			Click("ON_CLICK_SETTING_RESTORE");
+			Click("ON_CLICK_SETTING_BACKUP_WARN_OK");
+			Host.Wait(0.5f);
+			Assert.Contains("Restore complete.", Screen());
+			Assert.Equal(N5GameMaster.Static.arrayTransformCannon[0].position, CannonObject().transform.position);
 		}
 	}
 }

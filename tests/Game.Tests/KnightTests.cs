@@ -117,14 +117,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void GCPaysTheGemsAndShowsTheDraw()
+		public void GCPaysTheGemsAndAddsTheDrawnKnight()
 		{
 			PlayWith(5000, 100);
+			N5Inven.Static.AddUnitDirect(10002); // the seeded first draw is 10002; a knight not owned has no list row and is not added (see the report of issue 7)
 			OpenPanel();
 			Click("ON_CLICK_KNIGHT_GC");
 			Host.Wait(4f);
 			Assert.Equal(100 - N5Config.Static.knightGCCost, N5Inven.Static.haveGem);
-			Assert.Matches("rootGC/textGCKnightPower: [0-9]+", Screen());
+			Assert.Contains("rootGC/textGCKnightPower: 20", Screen());
+			Click("ON_CLICK_KNIGHT_GC_CONFIRM");
+			Host.Wait(3f);
+			Assert.Equal(2, N5Inven.Static.GetUnitList().Count(u => u.tableID == 10002));
+			Assert.True(N5GameMaster.Static.knightObject.activeSelf);
 		}
 
 		[Fact]
