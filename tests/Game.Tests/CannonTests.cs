@@ -11,19 +11,17 @@ namespace Game.Tests
 		/// <summary>Gold in the saved inventory, the princess at cannonActiveLevel, the play scene's start screen.</summary>
 		void PlayWith(long gold, bool withCannon = false)
 		{
-			Start();
-			N5Inven.Static.haveGold = gold;
-			N5Inven.Static.princessLevel = N5Config.Static.cannonActiveLevel;
-			if (withCannon)
+			Saved(() =>
 			{
-				N5Inven.Static.AddDefaultCannon(0);
-				N5Inven.Static.GetCannonFromSlot(0).GetBallList()[0].level = 1;
-				N5Application.Static.SaveGameRecent();
-			}
-			N5Application.Static.Save();
-			Restart();
-			Click("ON_CLICK_PLAY");
-			Host.Wait(6f);
+				N5Inven.Static.haveGold = gold;
+				N5Inven.Static.princessLevel = N5Config.Static.cannonActiveLevel;
+				if (withCannon)
+				{
+					N5Inven.Static.AddDefaultCannon(0);
+					N5Inven.Static.GetCannonFromSlot(0).GetBallList()[0].level = 1;
+				}
+			});
+			Play();
 		}
 
 		void CannonTab(long gold)
@@ -102,10 +100,8 @@ namespace Game.Tests
 			PlayWith(0, true);
 			Click("ON_CLICK_RESTART");
 			Click("ON_CLICK_RESTART_OK");
+			AwaitAim();
 			N5GameMaster gm = N5GameMaster.Static;
-			for (int i = 0; i < 300 && (!gm.buttonPause.gameObject.activeSelf || gm.tipObject.activeSelf || !gm.enemyForce.CanControlAim()); i++)
-				Host.Wait(0.1f);
-			Host.Wait(1.5f);
 			Vector3 slot = gm.arrayTransformCannon[0].position;
 			Assert.Equal(slot, CannonObject().transform.position);
 			Assert.Contains("CANNON/Damage: 2", Screen());

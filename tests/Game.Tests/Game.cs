@@ -50,6 +50,15 @@ namespace Game.Tests
 			Start(seconds);
 		}
 
+		/// <summary>A player who played before: starts, lets change set up the saved game, saves it and quits.</summary>
+		protected void Saved(Action change)
+		{
+			Start();
+			change();
+			N5Application.Static.Save();
+			NewProcess();
+		}
+
 		/// <summary>From the lobby's Play through the loading canvas to the play scene's start screen.</summary>
 		protected void Play()
 		{
@@ -67,6 +76,12 @@ namespace Game.Tests
 				before();
 			Click("ON_CLICK_RESTART");
 			Click("ON_CLICK_RESTART_OK");
+			AwaitAim();
+		}
+
+		/// <summary>Frames until the run is on, the shooting tip is over and the player may aim.</summary>
+		protected static void AwaitAim()
+		{
 			N5GameMaster gm = N5GameMaster.Static;
 			for (int i = 0; i < 300 && (!gm.buttonPause.gameObject.activeSelf || gm.tipObject.activeSelf || !gm.enemyForce.CanControlAim()); i++)
 				Host.Wait(0.1f);

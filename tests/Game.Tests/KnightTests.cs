@@ -11,14 +11,13 @@ namespace Game.Tests
 		/// <summary>Gold, gems and a princess level in the saved inventory, then the play scene's start screen.</summary>
 		void PlayWith(long gold, int gem, int level = 3)
 		{
-			Start();
-			N5Inven.Static.haveGold = gold;
-			N5Inven.Static.haveGem = gem;
-			N5Inven.Static.princessLevel = level;
-			N5Application.Static.Save();
-			Restart();
-			Click("ON_CLICK_PLAY");
-			Host.Wait(6f);
+			Saved(() =>
+			{
+				N5Inven.Static.haveGold = gold;
+				N5Inven.Static.haveGem = gem;
+				N5Inven.Static.princessLevel = level;
+			});
+			Play();
 		}
 
 		void OpenPanel()

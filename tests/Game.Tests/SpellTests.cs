@@ -14,13 +14,13 @@ namespace Game.Tests
 		/// <summary>A run with the given gems and gold in the saved inventory and the meteor and spear guides already seen.</summary>
 		void RunWith(int gem, long gold)
 		{
-			Start();
-			N5Inven.Static.haveGem = gem;
-			N5Inven.Static.haveGold = gold;
-			N5Application.Static.saveData.guideUseMethoDisplay = 1;
-			N5Application.Static.saveData.guideUseSpearDisplay = 1;
-			N5Application.Static.Save();
-			EngineHost.ResetAll();
+			Saved(() =>
+			{
+				N5Inven.Static.haveGem = gem;
+				N5Inven.Static.haveGold = gold;
+				N5Application.Static.saveData.guideUseMethoDisplay = 1;
+				N5Application.Static.saveData.guideUseSpearDisplay = 1;
+			});
 			Run();
 		}
 
