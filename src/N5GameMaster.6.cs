@@ -1125,7 +1125,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 				N5PoolManager.Static.Release(e.Current.Value);
 			}
 		}
-		List<N5Inven.Unit> listInven = N5Inven.Static.GetUnitList();
+		List<N5Inven.Unit> listInven = N5Data.Static.GetKeyColumnListFromKnightTable().ConvertAll(id => new N5Inven.Unit(int.Parse(id)));
 		StartCoroutine("CoroutineDelayKnightsPanel", listInven);
 		yield return null;
 	}

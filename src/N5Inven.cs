@@ -27,11 +27,12 @@ public class N5Inven : MonoBehaviour
         }
 
         /// <summary>
-        /// Displayed level: the upgrade level + 1 (1 for a knight never upgraded).
+        /// Displayed level: the upgrade level + 1 (1 for a knight never upgraded), 0 for a knight
+        /// the player has none of (the knight panel's buy row).
         /// </summary>
         public int level
         {
-            get { return N5Inven.Static.GetKnightLevel(this.tableID) + 1; }
+            get { return N5Inven.Static.GetKnightCount(this.tableID) > 0 ? N5Inven.Static.GetKnightLevel(this.tableID) + 1 : 0; }
         }
 
         /// <summary>

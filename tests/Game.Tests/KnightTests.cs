@@ -44,16 +44,18 @@ namespace Game.Tests
 		{
 			PlayWith(5000, 100);
 			OpenPanel();
-			Click("ON_CLICK_KNIGHT_BUY", "10001");
+			Assert.Contains("KnightRow/textBuyPrice: 500", Screen());
+			Click("ON_CLICK_KNIGHT_BUY", "10002");
 			Assert.Contains("KnightObject/textKnightNumber: 2", Screen());
 			Click("ON_CLICK_KNIGHT_CONFIRM");
 			Host.Wait(1f);
-			Assert.Equal(4900, N5Inven.Static.haveGold);
-			Assert.Equal(2, N5Inven.Static.GetUnitList().Count(u => u.tableID == 10001));
+			Assert.Equal(4500, N5Inven.Static.haveGold);
+			Assert.Equal(new[] { 10001, 10002 }, N5Inven.Static.GetUnitList().Select(u => u.tableID));
 			Assert.Equal(1f, Time.timeScale);
 			OpenPanel();
-			Assert.Contains("KnightObject/textKnightPower: 20", Screen());
-			Assert.Contains("textKnightManageGoldHave: 4.9K", Screen());
+			Assert.Contains("KnightObject/textKnightPower: 30", Screen());
+			Assert.Contains("textKnightManageGoldHave: 4.5K", Screen());
+			Assert.DoesNotContain("KnightRow/textBuyPrice: 500", Screen());
 		}
 
 		[Fact]
@@ -119,7 +121,6 @@ namespace Game.Tests
 		public void GCPaysTheGemsAndAddsTheDrawnKnight()
 		{
 			PlayWith(5000, 100);
-			N5Inven.Static.AddUnitDirect(10002); // the seeded first draw is 10002; a knight not owned has no list row and is not added (see the report of issue 7)
 			OpenPanel();
 			Click("ON_CLICK_KNIGHT_GC");
 			Host.Wait(4f);
@@ -127,7 +128,7 @@ namespace Game.Tests
 			Assert.Contains("rootGC/textGCKnightPower: 20", Screen());
 			Click("ON_CLICK_KNIGHT_GC_CONFIRM");
 			Host.Wait(3f);
-			Assert.Equal(2, N5Inven.Static.GetUnitList().Count(u => u.tableID == 10002));
+			Assert.Equal(1, N5Inven.Static.GetUnitList().Count(u => u.tableID == 10002));
 			Assert.True(N5GameMaster.Static.knightObject.activeSelf);
 		}
 
@@ -153,7 +154,6 @@ namespace Game.Tests
 		public void SpecialKnightPanelDetailAndJoinWar()
 		{
 			PlayWith(5000, 100, 1);
-			N5Inven.Static.AddUnitDirect(20001);
 			OpenPanel();
 			Click("ON_CLICK_KNIGHT_BUY", "20001");
 			Assert.Contains("rootGC/animGetSpecial/textGetSpecialName: Holy Paladin", Screen());
@@ -162,7 +162,7 @@ namespace Game.Tests
 			Assert.False(N5GameMaster.Static.rootGC.activeSelf);
 			Click("ON_CLICK_KNIGHT_SPECIAL_DETAIL", "20001");
 			Assert.Contains("knightSpecialDetail/textKnightSpecialDetailPower: 50", Screen());
-			Assert.Contains("KnightObject/textKnightPower: 110", Screen());
+			Assert.Contains("KnightObject/textKnightPower: 60", Screen());
 			Click("JOIN_WAR", "false");
 			Assert.Contains("KnightObject/textKnightPower: 10", Screen());
 			Assert.Contains(20001, N5Inven.Static.GetUnitIdListExclude());
