@@ -1,21 +1,10 @@
-using System;
-using System.Text;
-
 namespace IapResponse
 {
 	/// <summary>
-	/// One product entry of a reply; printed as part of its parent's dump.
+	/// One product entry of a reply: the same entry as the receipt check's.
 	/// </summary>
-	[Serializable]
-	public class Product
+	[System.Serializable]
+	public class Product : IapVerifyReceipt.Product
 	{
-		public string productId;
-
-		public string ToString()
-		{
-			var sb = new StringBuilder("[Product]\n");
-			sb.Append("productId: " + productId + "\n");
-			return sb.ToString();
-		}
 	}
 }

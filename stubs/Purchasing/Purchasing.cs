@@ -55,8 +55,6 @@ namespace UnityEngine.Purchasing
 	public class ProductMetadata
 	{
 		public string localizedPriceString { get; internal set; }
-		public string localizedTitle { get; internal set; }
-		public string localizedDescription { get; internal set; }
 		public string isoCurrencyCode { get; internal set; }
 		public decimal localizedPrice { get; internal set; }
 	}
@@ -66,7 +64,6 @@ namespace UnityEngine.Purchasing
 		public ProductDefinition definition { get; private set; }
 		public ProductMetadata metadata { get; private set; }
 		public bool availableToPurchase { get; internal set; }
-		public bool hasReceipt { get; internal set; }
 		public string receipt { get; internal set; }
 		public string transactionID { get; internal set; }
 
@@ -168,9 +165,7 @@ namespace UnityEngine.Purchasing
 				{
 					localizedPrice = price,
 					localizedPriceString = "$" + price.ToString(System.Globalization.CultureInfo.InvariantCulture),
-					isoCurrencyCode = "USD",
-					localizedTitle = definitions[i].id,
-					localizedDescription = definitions[i].id
+					isoCurrencyCode = "USD"
 				});
 			}
 			collection = new ProductCollection(list);
@@ -201,7 +196,6 @@ namespace UnityEngine.Purchasing
 					return;
 				}
 				product.transactionID = Guid.NewGuid().ToString();
-				product.hasReceipt = true;
 				product.receipt = "{\"Store\":\"LocalStore\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"\"}";
 				PurchaseProcessingResult result = listener.ProcessPurchase(new PurchaseEventArgs(product));
 				Debug.Log("UnityIAP: ProcessPurchase " + product.definition.id + " -> " + result);
