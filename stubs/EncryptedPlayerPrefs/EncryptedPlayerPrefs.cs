@@ -18,5 +18,4 @@ public static class EncryptedPlayerPrefs
 	public static bool HasKey(string key) { return PlayerPrefs.HasKey(key); }
 	public static void DeleteKey(string key) { PlayerPrefs.DeleteKey(key); }
 	/// <summary>True when a value is stored under key (nothing is hashed here, so there is nothing else to check).</summary>
-	public static bool CheckEncryption(string key, string type, string value) { return PlayerPrefs.HasKey(key); }
 }

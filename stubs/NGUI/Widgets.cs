@@ -48,7 +48,6 @@ public class UIAtlas : MonoBehaviour
 public class UIGrid : MonoBehaviour
 {
 	public float cellWidth = 200f;
-	public float cellHeight = 200f;
 
 	/// <summary>The grid's children in sibling order.</summary>
 	public List<Transform> GetChildList()

@@ -35,7 +35,6 @@ public class iTween : MonoBehaviour
 
 	/// <summary>Keys: position or x/y/z, or path (Vector3[]); islocal, time or speed, delay, easetype, oncomplete…</summary>
 	public static void MoveTo(GameObject target, Hashtable args) { Launch(target, args, "move", "to"); }
-	public static void ScaleTo(GameObject target, Hashtable args) { Launch(target, args, "scale", "to"); }
 	/// <summary>Jumps to scale (or x/y/z) and returns to the current scale.</summary>
 	public static void ScaleFrom(GameObject target, Hashtable args) { Launch(target, args, "scale", "from"); }
 	public static void RotateAdd(GameObject target, Vector3 amount, float time) { Launch(target, Hash("amount", amount, "time", time), "rotate", "add"); }

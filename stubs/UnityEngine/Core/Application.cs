@@ -20,8 +20,6 @@ namespace UnityEngine
 		SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37, Ukrainian = 38, Vietnamese = 39,
 		ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42
 	}
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-	public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
 
 	public static class Application
 	{
@@ -33,16 +31,8 @@ namespace UnityEngine
 		public static string version { get { return "6.3"; } }
 		public static string bundleIdentifier { get { return "com.example.game"; } }
 		public static string identifier { get { return bundleIdentifier; } }
-		public static string applicationIdentifier { get { return bundleIdentifier; } }
-		public static string productName { get { return "Game"; } }
-		public static string companyName { get { return "Company"; } }
-		public static string unityVersion { get { return "5.6.0f3"; } }
-		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return false; } }
-		public static bool isFocused { get { return true; } }
 		public static bool genuine { get { return true; } }
-		public static bool runInBackground { get; set; }
 		public static int targetFrameRate { get; set; } = -1;
 		public static string persistentDataPath
 		{
@@ -54,9 +44,6 @@ namespace UnityEngine
 				return p;
 			}
 		}
-		public static string temporaryCachePath { get { string p = Path.Combine(persistentDataPath, "cache"); Directory.CreateDirectory(p); return p; } }
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
-		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 		/// <summary>The player closes: every object is destroyed (OnDisable, OnDestroy), and the host stops.</summary>
 		public static void Quit()
@@ -102,25 +89,14 @@ namespace UnityEngine
 		}
 	}
 
-	public struct Resolution
-	{
-		public int width { get; set; }
-		public int height { get; set; }
-		public int refreshRate { get; set; }
-	}
 
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
 	public static class Screen
 	{
 		static int s_W = 720, s_H = 1280;
 		public static int width { get { return s_W; } }
 		public static int height { get { return s_H; } }
-		public static float dpi { get { return 320f; } }
 		public static bool fullScreen { get; set; } = true;
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-		public static Resolution currentResolution { get { return new Resolution { width = s_W, height = s_H, refreshRate = 60 }; } }
 		public static void SetResolution(int w, int h, bool fullscreen) { SetResolution(w, h, fullscreen, 0); }
 		public static void SetResolution(int w, int h, bool fullscreen, int preferredRefreshRate) { if (w > 0 && h > 0) { s_W = w; s_H = h; } fullScreen = fullscreen; }
 		internal static void ResetAll() { s_W = 720; s_H = 1280; }
@@ -128,17 +104,7 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		public static string deviceUniqueIdentifier { get { return "00000000-0000-0000-0000-000000000001"; } }
-		public static string deviceModel { get { return "PC"; } }
-		public static string deviceName { get { return "stand-in"; } }
-		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
-		public static string operatingSystem { get { return "Linux"; } }
 		public static int processorCount { get { return 4; } }
 	}
 
-	public static class Handheld
-	{
-		public static void Vibrate() { }
-		public static bool use32BitDisplayBuffer { get; set; } = true;
-	}
 }

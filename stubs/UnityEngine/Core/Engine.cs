@@ -61,7 +61,6 @@ namespace UnityEngine
 			s_All.RemoveRange(w, s_All.Count - w);
 			return r;
 		}
-		internal static int RootIndex(GameObject go) { return Roots().IndexOf(go); }
 		internal static List<GameObject> Subtree(GameObject go) { var l = new List<GameObject>(); AddSubtree(go, l, true); return l; }
 		static void AddSubtree(GameObject go, List<GameObject> l, bool inactive)
 		{
@@ -216,11 +215,6 @@ namespace UnityEngine
 				var mi = FindMethod(mb.GetType(), name, 0);
 				if (mi != null) Call(mb, mi, null);
 			}
-		}
-		internal static void BroadcastAll(string name, object arg)
-		{
-			foreach (var mb in ActiveBehaviours())
-				if (!mb.IsDead && mb.m_Awoken) Message(mb, name, arg);
 		}
 
 		// ---- coroutines ----

@@ -51,7 +51,6 @@ namespace UnityEngine
 			finally { Engine.s_NextIsAsset = false; }
 		}
 
-		public static void RegisterPrefab(string path, GameObject prefab) { Resources.s_Prefabs[path] = prefab; }
 
 		/// <summary>Gives every empty serialized Object field of the game's components under root a blank placeholder of its type.</summary>
 		public static void FillPlaceholders(GameObject root)
@@ -161,7 +160,6 @@ namespace UnityEngine
 		public static void SendMessageToAll(GameObject go, string method, object arg) { Engine.SendMessage(go, method, arg, true); }
 
 		/// <summary>Sends OnApplicationPause(paused) to every live behaviour, as the player does when the app goes to or leaves the background.</summary>
-		public static void ApplicationPause(bool paused) { Engine.BroadcastAll("OnApplicationPause", paused); }
 
 		/// <summary>For tests: destroys everything at once and resets time, input, random, logs, scenes and prefabs.</summary>
 		public static void ResetAll()

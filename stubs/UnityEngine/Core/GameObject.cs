@@ -192,7 +192,5 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag) { foreach (var go in Engine.SceneObjects(false)) if (go.m_Tag == tag) return go; return null; }
 	}
 }

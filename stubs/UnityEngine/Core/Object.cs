@@ -7,7 +7,6 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
 	public class Object
 	{
@@ -15,7 +14,6 @@ namespace UnityEngine
 		internal string m_Name = "";
 		internal int m_InstanceID;
 		internal bool m_Destroyed;
-		public HideFlags hideFlags { get; set; }
 
 		public Object() { m_InstanceID = ++s_NextId; }
 

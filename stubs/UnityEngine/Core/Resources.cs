@@ -67,6 +67,5 @@ namespace UnityEngine
 			return o;
 		}
 		public static AsyncOperation UnloadUnusedAssets() { var r = new AsyncOperation(); r.Complete(); return r; }
-		public static void UnloadAsset(Object assetToUnload) { }
 	}
 }

@@ -28,12 +28,7 @@ namespace UnityEngine.SceneManagement
 		internal string m_Name; internal int m_Handle;
 		public string name { get { return m_Name; } }
 		public string path { get { return "Assets/Scenes/" + m_Name + ".unity"; } }
-		public int buildIndex { get { return SceneManager.BuildIndex(m_Name); } }
-		public bool isLoaded { get { return m_Name != null; } }
-		public bool IsValid() { return m_Name != null; }
-		public int rootCount { get { return GetRootGameObjects().Length; } }
 		public int handle { get { return m_Handle; } }
-		public GameObject[] GetRootGameObjects() { return EngineHost.RootObjects().ToArray(); }
 		public static bool operator ==(Scene a, Scene b) { return a.m_Handle == b.m_Handle; }
 		public static bool operator !=(Scene a, Scene b) { return a.m_Handle != b.m_Handle; }
 		public override bool Equals(object o) { return o is Scene && ((Scene)o).m_Handle == m_Handle; }
@@ -44,13 +39,6 @@ namespace UnityEngine.SceneManagement
 	{
 		internal static Scene s_Active;
 		internal static List<AsyncOperation> s_Pending = new List<AsyncOperation>();
-		public static int sceneCount { get { return 1; } }
-		public static int sceneCountInBuildSettings { get { return EngineHost.s_SceneOrder.Count; } }
-		internal static int BuildIndex(string n) { return EngineHost.s_SceneOrder.IndexOf(n); }
-		public static Scene GetActiveScene() { return s_Active; }
-		public static Scene GetSceneAt(int index) { return s_Active; }
-		public static Scene GetSceneByName(string name) { return s_Active.m_Name == name ? s_Active : new Scene(); }
-		public static bool SetActiveScene(Scene scene) { return scene == s_Active; }
 		internal static void ResetAll() { s_Active = new Scene(); s_Pending.Clear(); }
 
 		static string NameOf(int index) { return index >= 0 && index < EngineHost.s_SceneOrder.Count ? EngineHost.s_SceneOrder[index] : "#" + index; }

@@ -46,8 +46,6 @@ namespace UnityEngine
 		public void Set<T>(string fieldName, T val) { Result<object>(fieldName, new object[] { val }); }
 		public T GetStatic<T>(string fieldName) { return Result<T>(fieldName, null); }
 		public void SetStatic<T>(string fieldName, T val) { Result<object>(fieldName, new object[] { val }); }
-		public IntPtr GetRawObject() { return IntPtr.Zero; }
-		public IntPtr GetRawClass() { return IntPtr.Zero; }
 		public void Dispose() { }
 	}
 

@@ -19,11 +19,6 @@ namespace UnityEngine
 		}
 		T Get<T>(string n) { object v; return P.TryGetValue(n, out v) && v is T ? (T)v : default(T); }
 		public void SetTrigger(string name) { P[name] = true; }
-		public void ResetTrigger(string name) { P[name] = false; }
-		public void SetBool(string name, bool v) { P[name] = v; }
-		public bool GetBool(string name) { return Get<bool>(name); }
-		public void SetInteger(string name, int v) { P[name] = v; }
-		public int GetInteger(string name) { return Get<int>(name); }
 		public void SetFloat(string name, float v) { P[name] = v; }
 		public float GetFloat(string name) { return Get<float>(name); }
 		string m_State;
@@ -41,12 +36,10 @@ namespace UnityEngine
 		public bool playOnAwake { get; set; } = true;
 		public float startDelay { get; set; }
 		public float startLifetime { get; set; } = 5f;
-		public Color startColor { get; set; } = Color.white;
 		float Elapsed { get { return m_Paused ? m_PausedElapsed : Time.time - m_Started; } }
 		bool Alive { get { return m_Playing && (loop || Elapsed < startDelay + duration + startLifetime); } }
 		public bool isPlaying { get { return Alive && !m_Paused; } }
 		public bool isPaused { get { return m_Paused; } }
-		public bool isStopped { get { return !Alive && !m_Paused; } }
 		public int particleCount { get { return isPlaying ? Math.Max(1, m_Emitted) : 0; } }
 
 		List<ParticleSystem> Family(bool withChildren)
@@ -80,7 +73,6 @@ namespace UnityEngine
 	public class ParticleEmitter : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool emit { get; set; } = true;
 		public float minEmission { get; set; } = 10f;
 		public float maxEmission { get; set; } = 10f;
 		public int particleCount { get; private set; }

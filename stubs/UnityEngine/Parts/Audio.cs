@@ -11,10 +11,7 @@ namespace UnityEngine
 		bool m_Playing, m_Paused;
 		float m_StartedAt, m_PausedAt;
 		public AudioClip clip { get; set; }
-		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		float Elapsed { get { return (m_Paused ? m_PausedAt : Time.realtimeSinceStartup) - m_StartedAt; } }
 		public bool isPlaying { get { return m_Playing && !m_Paused && (loop || Elapsed <= (clip != null ? clip.length : 0f)); } }

@@ -11,12 +11,8 @@ namespace UnityEngine
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
-		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public int cullingMask { get; set; } = -1;
 		public float depth { get; set; }
 		public float aspect { get { return m_Aspect > 0f ? m_Aspect : Screen.width / (float)Math.Max(1, Screen.height); } set { m_Aspect = value; } }
-		public void ResetAspect() { m_Aspect = -1f; }
 
 		/// <summary>The first enabled camera tagged "MainCamera".</summary>
 		public static Camera main
@@ -44,16 +40,8 @@ namespace UnityEngine
 			float th = TanHalf, z = Math.Abs(v.z) < 1e-6f ? 1e-6f : v.z;
 			return new Vector3(v.x / (z * th * aspect) * 0.5f + 0.5f, v.y / (z * th) * 0.5f + 0.5f, v.z);
 		}
-		public Vector3 ViewportToWorldPoint(Vector3 vp)
-		{
-			float nx = vp.x * 2f - 1f, ny = vp.y * 2f - 1f;
-			if (orthographic) return ViewToWorld(new Vector3(nx * orthographicSize * aspect, ny * orthographicSize, vp.z));
-			float th = TanHalf;
-			return ViewToWorld(new Vector3(nx * th * aspect * vp.z, ny * th * vp.z, vp.z));
-		}
 		static Vector3 ToViewport(Vector3 sp) { return new Vector3(sp.x / Screen.width, sp.y / Screen.height, sp.z); }
 		public Vector3 WorldToScreenPoint(Vector3 p) { Vector3 v = WorldToViewportPoint(p); return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
-		public Vector3 ScreenToWorldPoint(Vector3 sp) { return ViewportToWorldPoint(ToViewport(sp)); }
 		/// <summary>A ray from the near plane through the screen pixel.</summary>
 		public Ray ScreenPointToRay(Vector3 sp)
 		{

@@ -25,13 +25,11 @@ namespace UnityEngine
 		public Material(Material source) { shader = source.shader; name = source.name; props = new Dictionary<string, object>(source.props); }
 		T Get<T>(string n, T def) { object v; return props.TryGetValue(n, out v) && v is T ? (T)v : def; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public void SetColor(string n, Color c) { props[n] = c; }
 		public Color GetColor(string n) { return Get(n, Color.white); }
 		public void SetFloat(string n, float f) { props[n] = f; }
 		public float GetFloat(string n) { return Get(n, 0f); }
 		public void SetTexture(string n, Texture t) { props[n] = t; }
-		public Texture GetTexture(string n) { return Get<Texture>(n, null); }
 	}
 
 	public class Renderer : Component
@@ -66,12 +64,10 @@ namespace UnityEngine
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { }
 
 	public class Light : Behaviour
 	{
 		public Color color { get; set; } = Color.white;
-		public float intensity { get; set; } = 1f;
 		public LightShadows shadows { get; set; }
 	}
 }

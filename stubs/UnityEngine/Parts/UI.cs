@@ -6,15 +6,10 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public enum HorizontalWrapMode { Wrap, Overflow }
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
 	public class Canvas : Behaviour
 	{
-		public RenderMode renderMode { get; set; }
-		public Camera worldCamera { get; set; }
-		public int sortingOrder { get; set; }
 		protected internal override void OnAddedByEngine() { gameObject.EnsureRectTransform(); }
 	}
 }
@@ -23,7 +18,6 @@ namespace UnityEngine.EventSystems
 {
 	public abstract class UIBehaviour : MonoBehaviour
 	{
-		public virtual bool IsActive() { return isActiveAndEnabled; }
 		protected internal override void OnAddedByEngine() { gameObject.EnsureRectTransform(); }
 	}
 }
@@ -34,7 +28,6 @@ namespace UnityEngine.UI
 	{
 		Color m_Color = Color.white;
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-		public bool raycastTarget { get; set; } = true;
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 		public virtual void SetNativeSize() { }
 	}
@@ -44,15 +37,12 @@ namespace UnityEngine.UI
 	public class Image : MaskableGraphic
 	{
 		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 		float m_FillAmount = 1f;
 		Sprite m_Override;
 		public Sprite sprite { get; set; }
 		public Sprite overrideSprite { get { return m_Override != null ? m_Override : sprite; } set { m_Override = value; } }
 		public Type type { get; set; }
-		public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-		public bool preserveAspect { get; set; }
 		/// <summary>Sizes the RectTransform to the sprite's pixel size.</summary>
 		public override void SetNativeSize()
 		{
@@ -64,18 +54,13 @@ namespace UnityEngine.UI
 	public class RawImage : MaskableGraphic
 	{
 		public Texture texture { get; set; }
-		public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
 	}
 
 	public class Text : MaskableGraphic
 	{
 		string m_Text = "";
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-		public Font font { get; set; }
-		public int fontSize { get; set; } = 14;
-		public TextAnchor alignment { get; set; }
 		public HorizontalWrapMode horizontalOverflow { get; set; }
-		public bool resizeTextForBestFit { get; set; }
 	}
 
 	public class Selectable : UIBehaviour
@@ -137,16 +122,11 @@ namespace UnityEngine.UI
 			if (captionText != null) captionText.text = m_Value < m_Options.Count ? m_Options[m_Value].text ?? "" : "";
 		}
 		public void AddOptions(List<string> list) { foreach (var s in list) m_Options.Add(new OptionData(s)); RefreshShownValue(); }
-		public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
 	}
 
 	public class ScrollRect : UIBehaviour
 	{
 		public RectTransform content { get; set; }
 		public Vector2 velocity { get; set; }
-		public Vector2 normalizedPosition { get; set; } = new Vector2(0f, 1f);
-		public float horizontalNormalizedPosition { get { return normalizedPosition.x; } set { normalizedPosition = new Vector2(value, normalizedPosition.y); } }
-		public float verticalNormalizedPosition { get { return normalizedPosition.y; } set { normalizedPosition = new Vector2(normalizedPosition.x, value); } }
-		public void StopMovement() { velocity = Vector2.zero; }
 	}
 }
