@@ -17,5 +17,4 @@ public static class EncryptedPlayerPrefs
 	public static string GetString(string key, string defaultValue) { return PlayerPrefs.GetString(key, defaultValue); }
 	public static bool HasKey(string key) { return PlayerPrefs.HasKey(key); }
 	public static void DeleteKey(string key) { PlayerPrefs.DeleteKey(key); }
-	/// <summary>True when a value is stored under key (nothing is hashed here, so there is nothing else to check).</summary>
 }

@@ -159,8 +159,6 @@ namespace UnityEngine
 		/// <summary>Calls method (with arg if it takes one) on every MonoBehaviour of go that declares it, enabled or not.</summary>
 		public static void SendMessageToAll(GameObject go, string method, object arg) { Engine.SendMessage(go, method, arg, true); }
 
-		/// <summary>Sends OnApplicationPause(paused) to every live behaviour, as the player does when the app goes to or leaves the background.</summary>
-
 		/// <summary>For tests: destroys everything at once and resets time, input, random, logs, scenes and prefabs.</summary>
 		public static void ResetAll()
 		{
