@@ -176,8 +176,8 @@ public class LsAdHelper : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Builds the banner once; later calls return early, so size and position come from the first
-	/// call.
+	/// Builds the banner once until DestroyBanner; later calls return early, so size and position come
+	/// from the first call.
 	/// </summary>
 	public void LoadBanner()
 	{
@@ -209,6 +209,7 @@ public class LsAdHelper : MonoBehaviour
 	public void DestroyBanner()
 	{
 		bannerView.Destroy();
+		bannerLoaded = false;
 	}
 
 	/// <summary>

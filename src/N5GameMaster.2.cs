@@ -710,6 +710,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
         textKnightManagePower.text = "<color=#ffffff>PWR </color><color=#FFF8D2>" + knightManagePower.ToString() + "</color>";
 
         SetDigitWithScaling(N5Inven.Static.GetSpellCostThunder(), textSkill1);
+        SetDigitWithScaling(N5Inven.Static.GetSpellCostSpearTrap(), textSkill2);
     }
 
     void EVENT_END_OF_GAME()

@@ -42,7 +42,7 @@ namespace Game.Tests
 		[Fact]
 		public void BuyThenConfirmKeepsTheKnightsAndTheLowerGold()
 		{
-			PlayWith(5000, 100);
+			PlayWith(5000, 100, 1);
 			OpenPanel();
 			Assert.Contains("KnightRow/textBuyPrice: 500", Screen());
 			Click("ON_CLICK_KNIGHT_BUY", "10002");
@@ -50,6 +50,7 @@ namespace Game.Tests
 			Click("ON_CLICK_KNIGHT_CONFIRM");
 			Host.Wait(1f);
 			Assert.Equal(4500, N5Inven.Static.haveGold);
+			Assert.Equal(100, N5Inven.Static.haveGem);
 			Assert.Equal(new[] { 10001, 10002 }, N5Inven.Static.GetUnitList().Select(u => u.tableID));
 			Assert.Equal(1f, Time.timeScale);
 			OpenPanel();

@@ -1,4 +1,6 @@
 // Issue 3: loading into the play scene: remote config, update prompt and kill switch, server data, popups, the start screen.
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Example;
@@ -136,6 +138,9 @@ namespace Game.Tests
 			foreach (string line in new[] { "UI/Version: v6.3(73)", "UI/Start/Gold: 1.2K", "UI/Start/Gem: 56", "UI/Start/BestWave: 7", "UI/Start/PrincessLevel: 3", "UI/Bottom/Knights: 2", "UI/Start/Logo\n" })
 				Assert.Contains(line, screen);
 			Assert.DoesNotContain("LogoKorean", screen);
+			// the lobby's banner is destroyed; the play scene loads its own and shows it
+			string log = string.Join("\n", EngineHost.LogLines.Skip(EngineHost.LogLines.FindLastIndex(l => l.Contains("banner Destroy"))));
+			Assert.Matches(new Regex("BannerView.*banner LoadAd.*banner Show", RegexOptions.Singleline), log);
 			Assert.Equal("PLAYER", gm.playerScript.name);
 			Assert.Equal(Host.PlayerSpawn, gm.playerScript.transform.position);
 			Assert.Equal(N5Config.Static.startCameraIdleAngle, Camera.main.GetComponent<OrbitCamera>()._y, 3);

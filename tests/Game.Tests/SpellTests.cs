@@ -11,11 +11,12 @@ namespace Game.Tests
 	{
 		static N5GameMaster Gm { get { return N5GameMaster.Static; } }
 
-		/// <summary>A run with the given gems and gold in the saved inventory and the meteor and spear guides already seen.</summary>
-		void RunWith(int gem, long gold)
+		/// <summary>A run with the given gems, gold and princess level in the saved inventory and the meteor and spear guides already seen.</summary>
+		void RunWith(int gem, long gold, int level = 1)
 		{
 			Saved(() =>
 			{
+				N5Inven.Static.princessLevel = level;
 				N5Inven.Static.haveGem = gem;
 				N5Inven.Static.haveGold = gold;
 				N5Application.Static.saveData.guideUseMethoDisplay = 1;
@@ -47,9 +48,10 @@ namespace Game.Tests
 		[Fact]
 		public void MeteorTakesGemsHitsEveryMonsterAndGreysOutForTheWave()
 		{
-			RunWith(100, 0);
+			RunWith(100, 0, 5);
 			WaitFor(() => Gm.buttonSkill1.interactable);
 			Assert.True(Monsters() > 0);
+			Assert.Contains("UI/Game/Skill1/Cost: 5\n", Screen());
 			Click("ON_CLICK_Skill1");
 			Assert.Contains("UI/Game/Gem: 95", Screen());
 			Host.Wait(1.5f);
@@ -78,9 +80,10 @@ namespace Game.Tests
 		[Fact]
 		public void SpearTrapTakesGemsAndHitsOnlyTheColumnUnderThePlayer()
 		{
-			RunWith(100, 0);
+			RunWith(100, 0, 5);
 			WaitFor(() => Gm.buttonSkill2.interactable);
 			int before = Monsters();
+			Assert.Contains("UI/Game/Skill2/Cost: 5\n", Screen());
 			Click("ON_CLICK_Skill2");
 			Assert.Contains("UI/Game/Gem: 95", Screen());
 			Host.Wait(1f);
