@@ -30,7 +30,8 @@ namespace Example
 			{
 				case "wait": Wait(Num(p[1])); return null;
 				case "click": return Click(p[1], p.Length > 2 ? string.Join(" ", p, 2, p.Length - 2) : null);
-				case "swipe": Swipe(Num(p[1]), Num(p[2]), Num(p[3]), Num(p[4]), Num(p[5])); return null;
+				case "swipe": Swipe(Num(p[1]), Num(p[2]), Num(p[3]), Num(p[4]), Num(p[5]), p.Length > 6 && p[6] == "hold"); return null;
+				case "release": Release(); return null;
 				case "key": Key(p[1]); return null;
 				case "screen": return Screen();
 				default: return "unknown command " + p[0] + "\n";
@@ -55,7 +56,7 @@ namespace Example
 			toggles[name] = new[] { toggle }.Concat(others).ToArray();
 		}
 
-		/// <summary>Presses the control wired to handler NAME, inside a frame: a wired toggle is switched on (or to ARG), otherwise the active component declaring that public method gets the call.</summary>
+		/// <summary>Presses the control wired to handler NAME, inside a frame: a wired toggle is switched on (or to ARG), otherwise the active component declaring that public handler (ON_…, or the host's PICK) gets the call.</summary>
 		public static string Click(string name, string arg = null)
 		{
 			Toggle[] group;
@@ -70,6 +71,8 @@ namespace Example
 				});
 				return null;
 			}
+			if (!name.StartsWith("ON_") && name != "PICK")
+				return "no control " + name + "\n";
 			foreach (MonoBehaviour mb in Components<MonoBehaviour>())
 			{
 				if (!mb.isActiveAndEnabled)
@@ -110,8 +113,11 @@ namespace Example
 			return shown.Count == 0 || shown.Any(b => b.interactable);
 		}
 
-		/// <summary>A touch from (x1,y1) to (x2,y2) in screen pixels over the given seconds, then lifted.</summary>
-		public static void Swipe(float x1, float y1, float x2, float y2, float seconds)
+		/// <summary>Where a swipe with hold left the finger down, until Release.</summary>
+		static Vector2? held;
+
+		/// <summary>A touch from (x1,y1) to (x2,y2) in screen pixels over the given seconds, then lifted (or held down until Release).</summary>
+		public static void Swipe(float x1, float y1, float x2, float y2, float seconds, bool hold = false)
 		{
 			int steps = Math.Max(1, (int)Math.Round(seconds / Frame));
 			Vector2 last = new Vector2(x1, y1);
@@ -122,7 +128,17 @@ namespace Example
 				Touch(at, at - last, at == last ? TouchPhase.Stationary : TouchPhase.Moved);
 				last = at;
 			}
-			Touch(last, Vector2.zero, TouchPhase.Ended);
+			held = last;
+			if (!hold)
+				Release();
+		}
+
+		/// <summary>Lifts the finger a swipe held down.</summary>
+		public static void Release()
+		{
+			if (held.HasValue)
+				Touch(held.Value, Vector2.zero, TouchPhase.Ended);
+			held = null;
 		}
 
 		static void Touch(Vector2 at, Vector2 delta, TouchPhase phase)

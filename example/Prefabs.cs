@@ -29,7 +29,9 @@ namespace Example
 			guide.transformArrow = Obj("Arrow", guide.gameObject).transform;
 			guide.transformArrow.localPosition = new Vector3(0f, 2f, 2f);
 			guide.prefabDot = EngineHost.CreatePrefab("Dot");
+			guide.prefabDot.AddComponent<Image>();
 			guide.prefabDotEnd = EngineHost.CreatePrefab("DotEnd");
+			guide.prefabDotEnd.AddComponent<Image>();
 			foreach (string name in new[] { "KNIGHT_10001", "KNIGHT_10002", "KNIGHT_10003", "KNIGHT_20001", N5UnitPlayer.constPrefabCannonball })
 				Ball(Asset(name, all));
 			Label("Damage", Asset(N5UnitPlayer.constPrefabCannon, all));
@@ -54,6 +56,9 @@ namespace Example
 				Label("Digit", Asset(name, all));
 			foreach (string name in new[] { "tile_over", "STUN", "P_Stun", "CFXM_Spell_Fire", "CFX_GroundSmokeExplosionAlt", "CFXM_Spwan", "CFXM_Spwan_Boss", "CFXM_Hit_NormalMob", "CFXM_Explosion" })
 				Asset(name, all).AddComponent<ParticleSystem>();
+			// the hit popups hide after a delay, so the pool hands them out again
+			foreach (string name in new[] { "BLOCK", "CRITICAL", "STUN" })
+				all.Find(go => go.name == name).AddComponent<LsDeactivateObject>();
 			foreach (GameObject go in all)
 				EngineHost.FillPlaceholders(go);
 			return playPrefabs = all.ToArray();

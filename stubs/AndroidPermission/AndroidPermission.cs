@@ -1,4 +1,6 @@
 // Stand-in for the Android runtime-permission plug-in: every permission is granted; a check answers at once, a request on the next frame.
+// With the environment variable ANDROID_PERMISSION_DENIED=1 the device's user refuses: a check answers not yet granted
+// (OnCheckNonExplainAction) and a request answers denied.
 using System;
 using UnityEngine;
 
@@ -40,11 +42,14 @@ public class AndroidPermission
 
 	public void Init() { Debug.Log("AndroidPermission: Init"); }
 
-	/// <summary>Every permission is already granted here.</summary>
+	static bool Denied { get { return Environment.GetEnvironmentVariable("ANDROID_PERMISSION_DENIED") == "1"; } }
+
+	/// <summary>Every permission is already granted here, unless the user refuses.</summary>
 	public void CheckPermission(string permission, int requestCode)
 	{
-		Debug.Log("AndroidPermission: CheckPermission " + permission + " -> granted");
-		if (OnCheckAlreadyAction != null) OnCheckAlreadyAction(new CheckEventArgs(permission));
+		Debug.Log("AndroidPermission: CheckPermission " + permission + (Denied ? " -> not granted" : " -> granted"));
+		Action<CheckEventArgs> answer = Denied ? OnCheckNonExplainAction : OnCheckAlreadyAction;
+		if (answer != null) answer(new CheckEventArgs(permission));
 	}
 
 	public void RequestPermission(string permission, int requestCode)
@@ -52,7 +57,8 @@ public class AndroidPermission
 		Debug.Log("AndroidPermission: RequestPermission " + permission);
 		PluginRunner.NextFrame(() =>
 		{
-			if (OnResultAction != null) OnResultAction(new ResultEventArgs(requestCode, new[] { permission }, new string[0]));
+			string[] answered = { permission }, none = new string[0];
+			if (OnResultAction != null) OnResultAction(Denied ? new ResultEventArgs(requestCode, none, answered) : new ResultEventArgs(requestCode, answered, none));
 		});
 	}
 

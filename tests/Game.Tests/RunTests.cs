@@ -108,8 +108,9 @@ namespace Game.Tests
 			for (int y = 310; y <= 500; y += 10)
 				Touch(360 + (y - 300), y, TouchPhase.Moved);
 			Assert.Equal(N5UnitPlayer.al.AIM, Player.GetState());
-			Assert.Contains(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name.StartsWith("Dot") && t.gameObject.activeInHierarchy);
+			Assert.Contains("PLAYER/Guide/Dot(Clone)\n", Screen());
 			Touch(560, 500, TouchPhase.Ended);
+			Assert.DoesNotContain("Guide/Dot", Screen());
 			Assert.Equal(N5UnitPlayer.al.ATTACK, Player.GetState());
 			Vector3 v = Knights()[0].GetComponent<Rigidbody>().velocity;
 			Assert.True(v.x > 0 && Mathf.Abs(Mathf.Atan2(v.x, v.z) * Mathf.Rad2Deg - 45f) < 2f);
@@ -137,6 +138,20 @@ namespace Game.Tests
 			Assert.True(N5Inven.Static.haveGold > 0);
 			Assert.DoesNotContain("UI/Top/GoldBG/Gold: 0\n", Screen());
 			Assert.DoesNotContain(EngineHost.LogLines, l => l.StartsWith("Error"));
+		}
+
+		[Fact]
+		public void HitPopupsHideAfterTheirDelayAndArePooledAgain()
+		{
+			Run();
+			foreach (string name in new[] { "BLOCK", "CRITICAL", "STUN" })
+			{
+				GameObject popup = LsObjectPool.Static.Take(name);
+				popup.SetActive(true);
+				Host.Wait(1.1f);
+				Assert.False(popup.activeSelf);
+				Assert.Same(popup, LsObjectPool.Static.Take(name));
+			}
 		}
 
 		[Fact]

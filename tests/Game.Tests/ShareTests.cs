@@ -31,8 +31,14 @@ namespace Game.Tests
 		[Fact]
 		public void ADeniedPermissionSharesNothingAndItsPopupCloses()
 		{
-			Play();
-			N5GameMaster.Static.OnRequestResult(new ResultEventArgs(0, new string[0], new[] { "android.permission.WRITE_EXTERNAL_STORAGE" }));
+			Run();
+			Environment.SetEnvironmentVariable("ANDROID_PERMISSION_DENIED", "1");
+			try
+			{
+				Click("ON_CLICK_SHARE");
+				Host.Wait(2f);
+			}
+			finally { Environment.SetEnvironmentVariable("ANDROID_PERMISSION_DENIED", null); }
 			Assert.Contains("UI/SharePermission/Message: Sharing needs the storage permission.", Screen());
 			Host.Key("Escape");
 			Assert.DoesNotContain("SharePermission", Screen());

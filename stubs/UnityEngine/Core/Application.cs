@@ -45,12 +45,10 @@ namespace UnityEngine
 			}
 		}
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
-		/// <summary>The player closes: every object is destroyed (OnDisable, OnDestroy), and the host stops.</summary>
 		public static void Quit()
 		{
 			Debug.Log("Application.Quit");
-			EngineHost.QuitRequested = true;
-			foreach (var r in Engine.Roots()) Engine.DestroyNow(r);
+			EngineHost.Close();
 		}
 		public static void CaptureScreenshot(string filename) { CaptureScreenshot(filename, 1); }
 		public static void CaptureScreenshot(string filename, int superSize)

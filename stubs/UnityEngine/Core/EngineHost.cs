@@ -15,8 +15,15 @@ namespace UnityEngine
 
 		/// <summary>Every Debug line, in order.</summary>
 		public static List<string> LogLines = new List<string>();
-		/// <summary>Set by Application.Quit.</summary>
+		/// <summary>Set by Close (Application.Quit, or the player's window closing).</summary>
 		public static bool QuitRequested;
+
+		/// <summary>The player closes: every object is destroyed (OnDisable, OnDestroy), and the host stops.</summary>
+		public static void Close()
+		{
+			QuitRequested = true;
+			foreach (var r in Engine.Roots()) Engine.DestroyNow(r);
+		}
 
 		public static void RegisterScene(string name, Action build)
 		{
