@@ -139,8 +139,12 @@ public class N5Data : MonoBehaviour
         
         float timeStart = Time.realtimeSinceStartup;
         WWW www = new WWW(imagePath);
-        if (Time.realtimeSinceStartup - timeStart > 5.0f)
+        while (!www.isDone && Time.realtimeSinceStartup - timeStart <= 5.0f)
+            yield return null;
+        if (!www.isDone)
         {
+            www.Dispose();
+            objectPopup.SetActive(false);
             yield break;
         }
         yield return www;
@@ -152,6 +156,11 @@ public class N5Data : MonoBehaviour
 
             N5SceneManager.Static.RegisterClose(N5GameMaster.Static.ON_CLICK_GOTO_EVENT_PAGE_CLOSE);
         }
+        else
+        {
+            objectPopup.SetActive(false);
+        }
+        www.Dispose();
     }
 
     public void GotoEventPage()
@@ -194,6 +203,7 @@ public class N5Data : MonoBehaviour
         {
             AndroidJavaObject app = apps.Call<AndroidJavaObject>("get", i);
             string packageNew = app.Get<string>("packageName");                        
+            app.Dispose();
             if (packageNew.CompareTo(package) == 0)
             {
                 return true;                

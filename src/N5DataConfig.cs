@@ -34,8 +34,11 @@ public class N5DataConfig : XMLParserIf
 
             float timeStart = Time.realtimeSinceStartup;
             WWW www = new WWW("http://www.config-server.example/root/p007/config.xml" + postfixMagic);
-            if (Time.realtimeSinceStartup - timeStart > 5.0f)
+            while (!www.isDone && Time.realtimeSinceStartup - timeStart <= 5.0f)
+                yield return null;
+            if (!www.isDone)
             {
+                www.Dispose();
                 yield break;
             }
             yield return www;
@@ -58,11 +61,15 @@ public class N5DataConfig : XMLParserIf
 
                 this.CheckVersion(versionLocal, versionServer);
             }
+            www.Dispose();
 
             timeStart = Time.realtimeSinceStartup;
             www = new WWW("http://www.config-server.example/root/p007/data.xml" + postfixMagic);
-            if (Time.realtimeSinceStartup - timeStart > 5.0f)
+            while (!www.isDone && Time.realtimeSinceStartup - timeStart <= 5.0f)
+                yield return null;
+            if (!www.isDone)
             {
+                www.Dispose();
                 yield break;
             }
             yield return www;
@@ -73,6 +80,7 @@ public class N5DataConfig : XMLParserIf
 
                 ReadGameData();
             }
+            www.Dispose();
         }
 
         yield return null;
@@ -87,8 +95,11 @@ public class N5DataConfig : XMLParserIf
 
             float timeStart = Time.realtimeSinceStartup;
             WWW www = new WWW(imagePath);
-            if (Time.realtimeSinceStartup - timeStart > 5.0f)
+            while (!www.isDone && Time.realtimeSinceStartup - timeStart <= 5.0f)
+                yield return null;
+            if (!www.isDone)
             {
+                www.Dispose();
                 yield break;
             }
             yield return www;
@@ -97,6 +108,7 @@ public class N5DataConfig : XMLParserIf
             {
                 textureCross = www.texture;
             }
+            www.Dispose();
         }
 
         yield return null;
@@ -148,7 +160,7 @@ public class N5DataConfig : XMLParserIf
                     string strID = attribute.name.Replace("p", string.Empty);
                     int id = int.Parse(strID);
 
-                    float rate = float.Parse(attribute.value);
+                    float rate = float.Parse(attribute.value, System.Globalization.CultureInfo.InvariantCulture);
                     
                     if (knightGCDic.ContainsKey(id))
                     {

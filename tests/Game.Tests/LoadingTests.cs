@@ -1,4 +1,5 @@
 // Issue 3: loading into the play scene: remote config, update prompt and kill switch, server data, popups, the start screen.
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -82,11 +83,13 @@ namespace Game.Tests
 		[Fact]
 		public void ServerDataSetsPricesAndShowsTheEventAndNewArrivePopups()
 		{
-			using (new ConfigServer(dataXml: xml => xml.Replace("knight_gc_cost=\"30\"", "knight_gc_cost=\"45\"").Replace("p20001=\"5\"", "p20001=\"7\"")))
+			using (new ConfigServer(dataXml: xml => xml.Replace("knight_gc_cost=\"30\"", "knight_gc_cost=\"45\"").Replace("p20001=\"5\"", "p20001=\"7.5\"")))
 			{
-				Load(6f);
+				CultureInfo culture = CultureInfo.CurrentCulture;
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE");  // a device whose decimal separator is the comma
+				try { Load(6f); } finally { CultureInfo.CurrentCulture = culture; }
 				Assert.Equal(45, N5Config.Static.knightGCCost);
-				Assert.Equal(7f, N5Data.Static.GetKnightGC()[20001]);
+				Assert.Equal(7.5f, N5Data.Static.GetKnightGC()[20001]);
 				string screen = Screen();
 				Assert.Contains("UI/Event/Image", screen);
 				Assert.NotNull(N5GameMaster.Static.rawImagePopup.texture);
