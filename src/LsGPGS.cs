@@ -32,6 +32,7 @@ public class LsGPGS : MonoBehaviour
     byte[] arraySaveData;
     System.Action<bool> delegateCallbackOnSave;
     System.Action<byte[]> delegateCallbackOnOpen;
+    float timePlayedSaved;
 
     //--------------------------------------------------------------------------
     // FIRST CALL FUNCTION
@@ -67,16 +68,18 @@ public class LsGPGS : MonoBehaviour
     //Login
     public void Login(System.Action<bool> inCallback)
     {
-        // When the user is already authenticated no request is made, so LoginCallBack does not run
-        // and inCallback is stored but not invoked on this call.
+        // Stored before Authenticate is started, so a result that arrives at once reaches it too.
+        loginCallback = inCallback;
+
+        // When the user is already authenticated no request is made, so the result is given now.
         if (!Social.localUser.authenticated)
         {
             Social.localUser.Authenticate(LoginCallBack);
         }
-
-        // This is stored after Authenticate is started, so it is only seen if the result arrives
-        // asynchronously.
-        loginCallback = inCallback;
+        else
+        {
+            LoginCallBack(true);
+        }
     }
     // CallBack from Login
     public void LoginCallBack(bool success)
@@ -402,9 +405,10 @@ public class LsGPGS : MonoBehaviour
     {
         if (status == SavedGameRequestStatus.Success)
         {
-            // The time of day is passed as the total playtime, so the value can decrease after
-            // midnight. That affects which copy the longest-playtime conflict rule keeps.
-            SaveGame(game, arraySaveData, DateTime.Now.TimeOfDay);
+            // The saved playtime plus the time played since the last save, so a later save always
+            // has the longer playtime that the conflict rule keeps.
+            SaveGame(game, arraySaveData, game.TotalTimePlayed + TimeSpan.FromSeconds(Time.realtimeSinceStartup - timePlayedSaved));
+            timePlayedSaved = Time.realtimeSinceStartup;
         }
         else
         {

@@ -141,7 +141,7 @@ public class N5Application : MonoBehaviour
     
     public void BackupToCloud()
     {
-        if (LsGPGS.Static.isLogined && Application.internetReachability != NetworkReachability.NotReachable)
+        if (LsGPGS.Static && LsGPGS.Static.isLogined && Application.internetReachability != NetworkReachability.NotReachable)
         {
             byte[] byteArraySaveData = System.Text.Encoding.Default.GetBytes(saveData.DataToString());
 
@@ -161,7 +161,7 @@ public class N5Application : MonoBehaviour
 
     public void RestoreFromCloud()
     {
-        if (LsGPGS.Static.isLogined && Application.internetReachability != NetworkReachability.NotReachable)
+        if (LsGPGS.Static && LsGPGS.Static.isLogined && Application.internetReachability != NetworkReachability.NotReachable)
         {
             if (LsGPGS.Static && LsGPGS.Static.isLogined)
                 LsGPGS.Static.OpenGame("N05_savedata", delegateGameLoad);

@@ -63,6 +63,9 @@ namespace Game.Tests
 			Click("ON_CLICK_LEADERBOARD");
 			Click("ON_CLICK_ACHIEVEMENT");
 			Assert.True(Logged("Social.ShowLeaderboardUI") && Logged("Social.ShowAchievementsUI"));
+			bool? answer = null;  // asked again while signed in: answered at once
+			LsGPGS.Static.Login(ok => answer = ok);
+			Assert.True(answer);
 
 			Click("ON_CLICK_SETTING_LOGOUT");
 			EngineHost.LogLines.Clear();
