@@ -286,7 +286,8 @@ public class LsIApManager : MonoBehaviour, IStoreListener
             (index == 1) ? LsIApManager.productId2 :    // index 1
             LsIApManager.productId1;                    // index 0
 
-            product = storeController.products.WithID(productId);
+            if (IsInitialized())
+                product = storeController.products.WithID(productId);
 
             if (product != null)
             {

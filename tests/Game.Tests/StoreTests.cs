@@ -50,6 +50,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APriceAskedBeforeTheStoreIsReadyIsTheFallback()
+		{
+			Start(0f);
+			Assert.Equal("??$", LsIApManager.Static.GetPriceFromGemStore(0));
+		}
+
+		[Fact]
 		public void APaidPurchaseAddsAndSavesTheGemsOncePerTransaction()
 		{
 			// a fresh process: no store controller left in the static field from an earlier test's engine
