@@ -198,9 +198,10 @@ public sealed class LsEventListener {
     {
         CheckListenerObject(eventNameAndMethodName);
 
-        for(int i=0 ; i<activeList.Count ; ++i)
+        List<ListenerMethodStruct> activeListCopy = new List<ListenerMethodStruct>(activeList);
+        for(int i=0 ; i<activeListCopy.Count ; ++i)
         {
-			ListenerMethodStruct member = activeList[i];
+			ListenerMethodStruct member = activeListCopy[i];
 
 			// Listeners with no GameObject get every targeted call; others only when their
 			// GameObject matches.
