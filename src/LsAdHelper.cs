@@ -40,6 +40,8 @@ public class LsAdHelper : MonoBehaviour
 	BannerView bannerView = null;
 	InterstitialAd interstitial = null;
 	Action<bool> callbackAdmobClosed = null;
+	Action<bool> eventVunglePlayable;
+	Action<AdFinishedEventArgs> eventVungleFinished;
 
     void Awake()
     {
@@ -48,6 +50,8 @@ public class LsAdHelper : MonoBehaviour
 	void OnDestroy()
 	{
 		Static = null;
+		Vungle.adPlayableEvent -= eventVunglePlayable;
+		Vungle.onAdFinishedEvent -= eventVungleFinished;
 	}
 
 
@@ -57,12 +61,13 @@ public class LsAdHelper : MonoBehaviour
         Advertisement.Initialize(appId_UnityAds, false);
         
         // Vungle reports availability through this event; the flag keeps the latest report.
-        Vungle.adPlayableEvent += (bool isAdAvailable) => {
+        Vungle.adPlayableEvent += eventVunglePlayable = (bool isAdAvailable) => {
              this.isReadyBungle = isAdAvailable;
          };
         
-        Vungle.onAdFinishedEvent += (AdFinishedEventArgs finishedEventArgs) => {
-            callbackPlayAds(finishedEventArgs.IsCompletedView);
+        Vungle.onAdFinishedEvent += eventVungleFinished = (AdFinishedEventArgs finishedEventArgs) => {
+            if (callbackPlayAds != null)
+                callbackPlayAds(finishedEventArgs.IsCompletedView);
         };
 
         RequestAdmob();
@@ -223,6 +228,8 @@ public class LsAdHelper : MonoBehaviour
 		if (adMobRequested)
 			return;
 
+		if (interstitial != null)
+			interstitial.Destroy();
 		interstitial = new InterstitialAd(constAdmobIdInterstitial);
 
 		// Called when the ad is closed.

@@ -71,6 +71,13 @@ namespace GoogleMobileAds.Api
 
 		public bool IsLoaded() { return loaded; }
 
+		/// <summary>Releases the ad; it shows no more.</summary>
+		public void Destroy()
+		{
+			loaded = false;
+			UnityEngine.Debug.Log("AdMob: interstitial Destroy " + adUnitId);
+		}
+
 		/// <summary>Shows the loaded ad; it is watched and closed on the next frame. An interstitial shows once.</summary>
 		public void Show()
 		{
