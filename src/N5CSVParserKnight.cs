@@ -21,7 +21,7 @@ public class N5CSVParserKnight : LsCSVLoader
         foreach (string strKeyColumn in listKeyColumn)
         {
             int knightId = int.Parse(strKeyColumn);
-            float gcValue = float.Parse(GetString(knightId, "gc_value"));
+            float gcValue = float.Parse(GetString(knightId, "gc_value"), System.Globalization.CultureInfo.InvariantCulture);
             dicKnightGC.Add(knightId, gcValue);
         }
         //===============================================//

@@ -94,7 +94,7 @@ public class N5CSVParserStage : LsCSVLoader
                 data.jump_gold = int.Parse(GetString(id, "jump_gold"));
 
                 data.waveNo = int.Parse(GetString(id, "wave"));
-                data.lineDuration = float.Parse(GetString(id, "Move_Duration"));
+                data.lineDuration = float.Parse(GetString(id, "Move_Duration"), System.Globalization.CultureInfo.InvariantCulture);
 
                 data.boss_image = GetString(id, "Boss_Image");
                 

@@ -1,4 +1,5 @@
 // Issue 3: loading into the play scene: remote config, update prompt and kill switch, server data, popups, the start screen.
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -117,6 +118,24 @@ namespace Game.Tests
 				Assert.Contains("UI/ExitWithCross/Cross", Screen());
 				Click("ON_CLICK_GOTO_CROSS_PAGE");
 				Assert.True(Logged("Application.OpenURL: http://www.config-server.example/cross"));
+			}
+		}
+
+		[Fact]
+		public void TheTablesReadTheirPeriodDecimalsUnderACommaDecimalLocale()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture, ui = CultureInfo.CurrentUICulture;
+			CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("de-DE");
+			try
+			{
+				Start();
+				Assert.Equal(5f, N5Data.Static.GetStageDataFrom(1).lineDuration);
+				Assert.Equal(50f, N5Data.Static.GetKnightGC()[10001]);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+				CultureInfo.CurrentUICulture = ui;
 			}
 		}
 
