@@ -883,7 +883,7 @@ public class N5Data : MonoBehaviour
     public long CalculateGold(int toStage)
     {
         int gold = 0; 
-        for(;gold < 1 || toStage < 1;)
+        for(;gold < 1 && toStage >= 1;)
         {
             N5CSVParserStage.Data stageData = dataStageTable.GetData(toStage);
             gold = stageData.jump_gold;
