@@ -563,8 +563,20 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
             }
 
             N5UnitBlock toEnemy = arrayEnemy[toTileX, toTileZ];
-            // Only the target anchor is checked, not the target's covered tiles. A blocked unit
-            // plays a bump (a nudge forward of 0.75 and back) and stays in the grid.
+            // Every tile the unit would cover at the target is checked, so a wide unit or a tile
+            // covered by one blocks too. A blocked unit plays a bump (a nudge forward of 0.75 and
+            // back) and stays in the grid.
+            for( int indexX = 0; indexX < fromEnemy.sizeOfTileX; indexX ++ )
+            {
+                for( int indexY = 0; indexY < fromEnemy.sizeOfTileY; indexY ++ )
+                {
+                    N5UnitBlock coverEnemy = GetMonster(toTileX + indexX, toTileZ - indexY);
+                    if( coverEnemy && coverEnemy != fromEnemy )
+                    {
+                        toEnemy = coverEnemy;
+                    }
+                }
+            }
             if( toEnemy )
             {
                 Vector3[] arrayVectors = new Vector3[]

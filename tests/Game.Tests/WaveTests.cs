@@ -116,6 +116,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheWideBossBumpsIntoAStunnedSummonBesideItsAnchorColumn()
+		{
+			RunAt(4, () => { N5CSVParserBoss.Data b = N5Data.Static.GetBossData(4); b.summon_turn = 1; b.summon_min = 24; b.summon_max = 25; });
+			N5EnemyForce force = Gm.enemyForce;
+			Fight(() => Shown("UI/BossAlert/Boss"));
+			Assert.True(Within(20f, () => force.GetState() == N5EnemyForce.k.B_ATTACK));
+			// the summons fill rows 4 to 7; the one in front of the boss's second column is stunned (as a stun knight's hit does)
+			N5UnitBlock boss = force.GetMonster(2, 3), summon = force.GetMonster(3, 4);
+			summon.SetNextState(N5UnitBlock.af.STUN);
+			Assert.True(Within(20f, () => force.GetState() == N5EnemyForce.k.B_BOSS_MOVE));
+			Assert.True(Within(20f, () => force.GetState() == N5EnemyForce.k.B_ATTACK));
+			Assert.Same(summon, force.GetMonster(3, 4));
+			Assert.Same(boss, force.GetMonster(2, 3));
+		}
+
+		[Fact]
 		public void ABombWavePlacesItsBombs()
 		{
 			RunAt(3);
