@@ -1117,7 +1117,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
     {
         // Works from the player side backward, so the front row moves out of the way before the
         // rows behind it try to enter.
-        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0; tileZ -- )
+        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0 && m_State == k.MOVE; tileZ -- )
         {
             for( int tileX = 0; tileX < constTileNumberWidth; tileX ++ )
             {
@@ -1422,7 +1422,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
 
     IEnumerator B_SUMMON_MOVE_STATE()
     {
-        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0; tileZ -- )
+        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0 && m_State == k.B_SUMMON_MOVE; tileZ -- )
         {
             for( int tileX = 0; tileX < constTileNumberWidth; tileX ++ )
             {
@@ -1472,7 +1472,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
         N5CSVParserBoss.Data dataBoss = N5Data.Static.GetBossData(wavelCurrent);
         currentSummonTurn = dataBoss.summon_turn;
 
-        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0; tileZ -- )
+        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0 && m_State == k.B_BOSS_MOVE; tileZ -- )
         {
             for( int tileX = 0; tileX < constTileNumberWidth; tileX ++ )
             {
