@@ -318,8 +318,8 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
                     Vector3 inPosition = unitBase.transform.position + Vector3.up * 15.0f;
 
                     Debug.Log("Percent Critical - + " + criticalPercent);
-                    // On success the damage is replaced, not multiplied: inDamage becomes the
-                    // skill's second value.
+                    // On success the damage is scaled by the skill's second value, a percent,
+                    // as the monster critical path scales by its multiplier.
                     isCritical = DamageCritical(criticalPercent, criticalPercentCount, ref inDamage, unitBase, "CRITICAL", inPosition);
 
                     if (isCritical)
@@ -428,7 +428,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
 
         if (Random.Range(0, int.MaxValue) % 100 < percentCritical)
         {
-            float damage = criticalDamage;
+            float damage = (float)damageTotal * criticalDamage * 0.01f;
             damageTotal = Mathf.RoundToInt(damage);
 
             GameObject critical = LsObjectPool.Static.Take(prefabCritical);

@@ -135,7 +135,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.aj>
     }
 
     /// <summary>
-    /// CRITICAL: 대체 피해량, TRANSFER: 단계별 감소율(%), CLONE: 분신 수.
+    /// CRITICAL: 피해 배율(%), TRANSFER: 단계별 감소율(%), CLONE: 분신 수.
     /// </summary>
     public int GetSkillValue_2(SkillType inType)
     {

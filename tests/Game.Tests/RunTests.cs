@@ -141,6 +141,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ASpecialKnightsCriticalHitScalesItsDamageByTheSkillPercent()
+		{
+			Run(() => { for (int stage = 1; stage <= 3; stage++) N5Data.Static.GetStageDataFrom(stage).normalHp = 1000; });
+			for (int i = 0; i < 3; i++)
+				N5Inven.Static.AddUnitDirect(20001);
+			List<string> criticals = new List<string>();
+			for (int i = 0; i < 8 && criticals.Count == 0; i++)
+			{
+				Host.Swipe(360, 300, 300 + 40 * (i % 4), 600, 0.5f);
+				for (int f = 0; f < 40; f++, Host.Wait(0.1f))
+					criticals.AddRange(Screen().Split('\n').Where(l => l.StartsWith("CRITICAL/Digit: ")));
+			}
+			// knight 20001: power 50, critical damage 100 percent
+			Assert.NotEmpty(criticals);
+			Assert.All(criticals, l => Assert.Equal("CRITICAL/Digit: 50", l));
+		}
+
+		[Fact]
 		public void HitPopupsHideAfterTheirDelayAndArePooledAgain()
 		{
 			Run();
