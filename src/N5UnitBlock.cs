@@ -285,9 +285,8 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
                     animatorCache.SetTrigger("block");
                     LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.BLOCK);
 
-                    // unitBase is used here without a null check, so a shielded contact is
-                    // expected to come from a knight.
-                    Vector3 inPosition = unitBase.transform.position + Vector3.up * 15.0f;
+                    // The popup is placed over whatever hit the shield, knight or not.
+                    Vector3 inPosition = recentCollideObject.transform.position + Vector3.up * 15.0f;
                     DamageBlock(unitBase, "BLOCK", inPosition);
 
                     prevBlockTime = Time.realtimeSinceStartup;
@@ -480,6 +479,9 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
         if (gameObject.activeSelf)
         {
             footHoldShadow.SetActive(!rtShadowEnabled);
+
+            foreach (MeshRenderer meshRenderer in arrayMeshRenerer)
+                meshRenderer.shadowCastingMode = (rtShadowEnabled ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off);
         }
     }
 
