@@ -227,7 +227,7 @@ public class N5GuideLine : LsState<N5GuideLine.aa>
                 int aIndex = 0;
                 while (aIndex < numberOfDot)
                 {
-                    arrayTransformDot[aIndex].localScale = Vector3.one * Mathf.Lerp(minScale, minScale, arrayDistanceDot[aIndex] / lineLength);
+                    arrayTransformDot[aIndex].localScale = Vector3.one * Mathf.Lerp(minScale, maxScale, arrayDistanceDot[aIndex] / lineLength);
 
                     // Dots move forward each frame by speed times frame time and wrap back to the
                     // start after passing lineLength, which makes the line look animated.
