@@ -153,9 +153,9 @@ namespace Game.Tests
 				for (int f = 0; f < 40; f++, Host.Wait(0.1f))
 					criticals.AddRange(Screen().Split('\n').Where(l => l.StartsWith("CRITICAL/Digit: ")));
 			}
-			// knight 20001: power 50, critical damage 100 percent
+			// knight 20001: power 50, critical damage 200 percent
 			Assert.NotEmpty(criticals);
-			Assert.All(criticals, l => Assert.Equal("CRITICAL/Digit: 50", l));
+			Assert.All(criticals, l => Assert.Equal("CRITICAL/Digit: 100", l));
 		}
 
 		[Fact]
