@@ -563,8 +563,20 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
             }
 
             N5UnitBlock toEnemy = arrayEnemy[toTileX, toTileZ];
-            // Only the target anchor is checked, not the target's covered tiles. A blocked unit
-            // plays a bump (a nudge forward of 0.75 and back) and stays in the grid.
+            // Every tile the unit would cover at the target is checked, so a wide unit or a tile
+            // covered by one blocks too. A blocked unit plays a bump (a nudge forward of 0.75 and
+            // back) and stays in the grid.
+            for( int indexX = 0; indexX < fromEnemy.sizeOfTileX; indexX ++ )
+            {
+                for( int indexY = 0; indexY < fromEnemy.sizeOfTileY; indexY ++ )
+                {
+                    N5UnitBlock coverEnemy = GetMonster(toTileX + indexX, toTileZ - indexY);
+                    if( coverEnemy && coverEnemy != fromEnemy )
+                    {
+                        toEnemy = coverEnemy;
+                    }
+                }
+            }
             if( toEnemy )
             {
                 Vector3[] arrayVectors = new Vector3[]
@@ -1105,7 +1117,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
     {
         // Works from the player side backward, so the front row moves out of the way before the
         // rows behind it try to enter.
-        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0; tileZ -- )
+        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0 && m_State == k.MOVE; tileZ -- )
         {
             for( int tileX = 0; tileX < constTileNumberWidth; tileX ++ )
             {
@@ -1410,7 +1422,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
 
     IEnumerator B_SUMMON_MOVE_STATE()
     {
-        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0; tileZ -- )
+        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0 && m_State == k.B_SUMMON_MOVE; tileZ -- )
         {
             for( int tileX = 0; tileX < constTileNumberWidth; tileX ++ )
             {
@@ -1460,7 +1472,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
         N5CSVParserBoss.Data dataBoss = N5Data.Static.GetBossData(wavelCurrent);
         currentSummonTurn = dataBoss.summon_turn;
 
-        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0; tileZ -- )
+        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0 && m_State == k.B_BOSS_MOVE; tileZ -- )
         {
             for( int tileX = 0; tileX < constTileNumberWidth; tileX ++ )
             {

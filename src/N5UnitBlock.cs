@@ -285,9 +285,8 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
                     animatorCache.SetTrigger("block");
                     LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.BLOCK);
 
-                    // unitBase is used here without a null check, so a shielded contact is
-                    // expected to come from a knight.
-                    Vector3 inPosition = unitBase.transform.position + Vector3.up * 15.0f;
+                    // The popup is placed over whatever hit the shield, knight or not.
+                    Vector3 inPosition = recentCollideObject.transform.position + Vector3.up * 15.0f;
                     DamageBlock(unitBase, "BLOCK", inPosition);
 
                     prevBlockTime = Time.realtimeSinceStartup;
@@ -318,8 +317,8 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
                     Vector3 inPosition = unitBase.transform.position + Vector3.up * 15.0f;
 
                     Debug.Log("Percent Critical - + " + criticalPercent);
-                    // On success the damage is replaced, not multiplied: inDamage becomes the
-                    // skill's second value.
+                    // On success the damage is scaled by the skill's second value, a percent,
+                    // as the monster critical path scales by its multiplier.
                     isCritical = DamageCritical(criticalPercent, criticalPercentCount, ref inDamage, unitBase, "CRITICAL", inPosition);
 
                     if (isCritical)
@@ -428,7 +427,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
 
         if (Random.Range(0, int.MaxValue) % 100 < percentCritical)
         {
-            float damage = criticalDamage;
+            float damage = (float)damageTotal * criticalDamage * 0.01f;
             damageTotal = Mathf.RoundToInt(damage);
 
             GameObject critical = LsObjectPool.Static.Take(prefabCritical);
@@ -480,6 +479,9 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
         if (gameObject.activeSelf)
         {
             footHoldShadow.SetActive(!rtShadowEnabled);
+
+            foreach (MeshRenderer meshRenderer in arrayMeshRenerer)
+                meshRenderer.shadowCastingMode = (rtShadowEnabled ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off);
         }
     }
 

@@ -124,6 +124,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheTablesReadTheirPeriodDecimalsUnderACommaDecimalLocale()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture, ui = CultureInfo.CurrentUICulture;
+			CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("de-DE");
+			try
+			{
+				Start();
+				Assert.Equal(5f, N5Data.Static.GetStageDataFrom(1).lineDuration);
+				Assert.Equal(50f, N5Data.Static.GetKnightGC()[10001]);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+				CultureInfo.CurrentUICulture = ui;
+			}
+		}
+
+		[Fact]
 		public void ThePlaySceneOpensOnTheStartScreenWithTheInventory()
 		{
 			Start();
