@@ -898,7 +898,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		imagetipFire.gameObject.SetActive(true);		
 		
 		playerScript.SetDontRetreat(true);
-		playerScript.CancelAim();
+		playerScript.Attack();
+		while(playerScript.GetState() != N5UnitPlayer.al.IDLE)
+			yield return null;
 						
 		// Marks the tutorial done so IsDoneTip skips it on later matches.
 		N5Application.Static.DoneTip();

@@ -57,6 +57,10 @@ namespace Game.Tests
 			Host.Wait(4f);
 			Assert.True(GM.tipObject.activeSelf);
 			Assert.Equal(N5Config.Static.startCameraGameAngle, Camera.main.GetComponent<OrbitCamera>()._y, 3);
+			// the tip ends with its fire hint shown and a shot fired
+			for (int i = 0; i < 100 && !GM.imagetipFire.gameObject.activeInHierarchy; i++)
+				Host.Wait(0.1f);
+			Assert.NotEmpty(Knights());
 			Settle();
 			Assert.Equal(N5GameMaster.q.ON_GAME, GM.GetState());
 			Assert.Contains("UI/Game/Wave: 1", Screen());
