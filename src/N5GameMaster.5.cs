@@ -348,7 +348,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 	{
 		// SpellThunder does not charge gems itself, so the cost is taken here. The rewarded ad
 		// path in CallbackAdsFinished casts it without any charge.
-		if (N5Inven.Static.haveGem >= N5Config.Static.spellCostGemMetho)
+		if (CanSpellMetho())
 		{
 			SpellThunder();
 
@@ -358,7 +358,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 			EVENT_REFRESH_UI();
 			needUpdateSkillButton = true;
 		}
-		else ON_CLICK_STORE_GEM();
+		else if (N5Inven.Static.haveGem < N5Config.Static.spellCostGemMetho) ON_CLICK_STORE_GEM();
 
 		if (rootGuideSkillMetho.activeSelf) rootGuideSkillMetho.SetActive(false);
 	}

@@ -53,6 +53,8 @@ namespace Game.Tests
 			Assert.True(Monsters() > 0);
 			Assert.Contains("UI/Game/Skill1/Cost: 5\n", Screen());
 			Click("ON_CLICK_Skill1");
+			// a second press before the button greys out casts nothing and takes nothing
+			Click("ON_CLICK_Skill1");
 			Assert.Contains("UI/Game/Gem: 95", Screen());
 			Host.Wait(1.5f);
 			Assert.Equal(0, Monsters());
