@@ -511,7 +511,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q> {
         imageMsg.gameObject.SetActive(true);
         UnityEngine.UI.Graphic[] arrayGraphic                   = imageMsg.gameObject.GetComponentsInChildren<UnityEngine.UI.Graphic>();
         foreach(UnityEngine.UI.Graphic aGraphic in arrayGraphic) {
-            aGraphic.color                                      = new Color(aGraphic.color.r, aGraphic.color.g, aGraphic.color.b, 0.0f);
+            aGraphic.color                                      = new Color(aGraphic.color.r, aGraphic.color.g, aGraphic.color.b, 1.0f);
         }
         Hashtable itweenHashScale                               = LsUtiliTween.AddHash_scale(null, originalLocalScaleAlert * 0.1f);
         itweenHashScale                                         = LsUtiliTween.AddHash_time(itweenHashScale, 0.5f);

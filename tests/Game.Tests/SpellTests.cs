@@ -56,7 +56,9 @@ namespace Game.Tests
 			// a second press before the button greys out casts nothing and takes nothing
 			Click("ON_CLICK_Skill1");
 			Assert.Contains("UI/Game/Gem: 95", Screen());
-			Host.Wait(1.5f);
+			// the cleared board shows the NICE message, opaque
+			WaitFor(() => Gm.imageMsgNice.gameObject.activeSelf, 1.5f);
+			Assert.Equal(1f, Gm.imageMsgNice.color.a);
 			Assert.Equal(0, Monsters());
 			if (Gm.levelupRoot.activeSelf)
 				Click("ON_CLICK_TOUCH_EMPTY_SPACE");
