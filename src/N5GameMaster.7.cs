@@ -206,6 +206,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q> {
 
 			if(!dicKnightHaveID.ContainsKey (knightID)) {
 				dicKnightHaveID.Add (knightID, 0);
+				dicKnightHaveIDReserve.Add (knightID, 0);
 			}
 
 			dicKnightHaveID[knightID]++;

@@ -172,6 +172,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ADeployedKnightSellsBesideANewSpecialOne()
+		{
+			PlayWith(5000, 100, 1);
+			OpenPanel();
+			Click("ON_CLICK_KNIGHT_BUY", "20001");
+			long gold = N5Inven.Static.haveGold;
+			Click("ON_CLICK_KNIGHT_DELETE", "10001");
+			Assert.Equal(gold + 10, N5Inven.Static.haveGold);
+			Assert.Equal(new[] { 20001 }, N5Inven.Static.GetUnitList().Select(u => u.tableID));
+		}
+
+		[Fact]
 		public void GoldAndGemButtonsConfirmAndOpenTheStores()
 		{
 			PlayWith(5000, 100);
