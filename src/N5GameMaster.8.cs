@@ -589,7 +589,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
                     return rightSp ? 1 : -1;
                 }
 
-                return N5Data.Static.GetPowerFromKnightTable(leftId) < N5Data.Static.GetPowerFromKnightTable(rightId) ? 1 : -1;
+                return N5Data.Static.GetPowerFromKnightTable(rightId).CompareTo(N5Data.Static.GetPowerFromKnightTable(leftId));
             });
         }
 
