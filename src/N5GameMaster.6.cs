@@ -852,9 +852,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 			if (delayCount > 0)
 				--delayCount;
 			yield return null;
-			// Min with 0 makes this at most 0, so image.enabled is always false here, and the drum
-			// icon branch below never runs.
-			int canTouch2 = UnityEngine.Mathf.Min(0, (arrayBg.GetComponent<Button>().interactable ? 1 : 0) + (level));
+			// The icon shows for a touchable slot or a cannon with a level; the drum icon needs both
+			// the icon and a level.
+			int canTouch2 = UnityEngine.Mathf.Min(1, (arrayBg.GetComponent<Button>().interactable ? 1 : 0) + (level));
 			image.enabled = canTouch2 > 0;
 			
 			Transform trans2 = image.transform;

@@ -45,6 +45,7 @@ namespace Game.Tests
 			Host.Wait(3f);
 			Assert.Equal(4900, N5Inven.Static.haveGold);
 			Assert.NotNull(N5Inven.Static.GetCannonFromSlot(0));
+			Assert.True(N5GameMaster.Static.arrayButtonCannonSlot[0].GetComponent<UnityEngine.UI.Image>().enabled);
 			Assert.Contains("KnightObject/textKnightNumberTotal: 10", Screen());
 			Assert.Null(CannonObject());
 			Click("ON_CLICK_KNIGHT_CONFIRM");
