@@ -165,9 +165,12 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 			{
 				onPressed = true;
 				movePosition  = touch.position;
-				// positionDelata changes only on Moved frames; while the finger is stationary it
-				// keeps the last Moved delta.
+				// positionDelata is this frame's move; a Stationary frame sets it to zero below.
 				positionDelata = movePosition - movePositionPrev;
+			}
+			if( touch.phase == TouchPhase.Stationary )
+			{
+				positionDelata = Vector3.zero;
 			}
 			if( touch.phase == TouchPhase.Ended )
 			{
@@ -607,7 +610,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		}
 		else
 		{
-			arrayTipOnClear[ UnityEngine.Random.Range( 0, arrayTipOnClear.Length - 1 )].gameObject.SetActive(true);
+			arrayTipOnClear[ UnityEngine.Random.Range( 0, arrayTipOnClear.Length )].gameObject.SetActive(true);
 		}
 
 		//최고기록웨이브

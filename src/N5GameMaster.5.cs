@@ -72,6 +72,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		captureTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0, true);
 		captureTexture.Apply();
 		byte[] bytes = captureTexture.EncodeToPNG();
+		Destroy(captureTexture);
 		System.IO.File.WriteAllBytes(savePath, bytes);
 	}
 

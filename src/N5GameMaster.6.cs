@@ -53,6 +53,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		if (rootGuideKnightManageButton.activeSelf == true)
 			rootGuideKnightManageButton.SetActive(false);
 
+		// When the upgrade tip is active the tab is forced to SPECIAL. This comes before the build,
+		// which reads knightDisplay before its first yield.
+		if (tipKnightUpgrade.activeSelf == true)
+			knightDisplay = KnightDisplay.SPECIAL;
+
 		// Coroutines are stopped by name, so only a run started by name with the same string is
 		// cancelled before a new build begins.
 		StopCoroutine("CoroutineDelayKnightsPanel");
@@ -69,11 +74,6 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		}
 		if (rootGuideCannonManage.activeSelf == true)
 			rootGuideCannonManage.SetActive(false);
-
-		// When the upgrade tip is active the tab is forced to SPECIAL. The build started above
-		// reads knightDisplay only after its first frame, so it still sees this value.
-		if (tipKnightUpgrade.activeSelf == true)
-			knightDisplay = KnightDisplay.SPECIAL;
 	}
 
 	public void ON_CLICK_SHARE_KNIHGT_MANAGE()
@@ -756,9 +756,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 				delayCountBeforePower = N5Config.Static.displayKnightPrefabPerFrameCount;
 			}
 			
-			// This alternates between 1 and 0 each item. Because the check is "> 1", the value
-			// stays 1 after the first pass, so the extra yield runs only on the first item.
-			delayCountBeforeWave = (delayCountBeforeWave > 1) ? 0 : 1;
+			// This alternates between 1 and 0 each item, so every second item waits an extra
+			// frame.
+			delayCountBeforeWave = (delayCountBeforeWave > 0) ? 0 : 1;
 			if (delayCountBeforeWave <= 0)
 				yield return null;
 			

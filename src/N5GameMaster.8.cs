@@ -37,7 +37,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
         textStoreGoldUseGem2.text = "" + LsIApManager.Static.GetUseGemFromGoldStore(2);
         textStoreGoldUseGem3.text = "" + LsIApManager.Static.GetUseGemFromGoldStore(3);
 
-        timeScaleOldKnightManage = Time.timeScale;
+        if (Time.timeScale > 0)
+        {
+            timeScaleOldKnightManage = Time.timeScale;
+        }
         Time.timeScale = 0f;
 
 
