@@ -178,7 +178,7 @@ namespace Game.Tests
 		[Fact]
 		public void ALostRunShowsTheResultKeepsTheBestAndContinues()
 		{
-			RunAt(1);
+			RunAt(1, () => N5Application.Static.DoneTip());
 			for (int wave = 1; wave <= 2; wave++)
 			{
 				Fight(() => Gm.clearRoot.activeSelf);
