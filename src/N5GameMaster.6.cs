@@ -53,6 +53,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		if (rootGuideKnightManageButton.activeSelf == true)
 			rootGuideKnightManageButton.SetActive(false);
 
+		// When the upgrade tip is active the tab is forced to SPECIAL. This comes before the build,
+		// which reads knightDisplay before its first yield.
+		if (tipKnightUpgrade.activeSelf == true)
+			knightDisplay = KnightDisplay.SPECIAL;
+
 		// Coroutines are stopped by name, so only a run started by name with the same string is
 		// cancelled before a new build begins.
 		StopCoroutine("CoroutineDelayKnightsPanel");
@@ -69,11 +74,6 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		}
 		if (rootGuideCannonManage.activeSelf == true)
 			rootGuideCannonManage.SetActive(false);
-
-		// When the upgrade tip is active the tab is forced to SPECIAL. The build started above
-		// reads knightDisplay only after its first frame, so it still sees this value.
-		if (tipKnightUpgrade.activeSelf == true)
-			knightDisplay = KnightDisplay.SPECIAL;
 	}
 
 	public void ON_CLICK_SHARE_KNIHGT_MANAGE()
@@ -756,9 +756,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 				delayCountBeforePower = N5Config.Static.displayKnightPrefabPerFrameCount;
 			}
 			
-			// This alternates between 1 and 0 each item. Because the check is "> 1", the value
-			// stays 1 after the first pass, so the extra yield runs only on the first item.
-			delayCountBeforeWave = (delayCountBeforeWave > 1) ? 0 : 1;
+			// This alternates between 1 and 0 each item, so every second item waits an extra
+			// frame.
+			delayCountBeforeWave = (delayCountBeforeWave > 0) ? 0 : 1;
 			if (delayCountBeforeWave <= 0)
 				yield return null;
 			
@@ -852,9 +852,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 			if (delayCount > 0)
 				--delayCount;
 			yield return null;
-			// Min with 0 makes this at most 0, so image.enabled is always false here, and the drum
-			// icon branch below never runs.
-			int canTouch2 = UnityEngine.Mathf.Min(0, (arrayBg.GetComponent<Button>().interactable ? 1 : 0) + (level));
+			// The icon shows for a touchable slot or a cannon with a level; the drum icon needs both
+			// the icon and a level.
+			int canTouch2 = UnityEngine.Mathf.Min(1, (arrayBg.GetComponent<Button>().interactable ? 1 : 0) + (level));
 			image.enabled = canTouch2 > 0;
 			
 			Transform trans2 = image.transform;
