@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using GoogleMobileAds.Api;
 using UnityEngine.SocialPlatforms;
 
-public partial class N5GameMaster : LsState<N5GameMaster.q>
+public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 {
 	public void ON_CLICK_START()
 	{
@@ -337,7 +337,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 	public void ON_CLICK_NEXT_WAVE()
 	{
 		clearRoot.SetActive(false);
-		SetNextState (q.ON_GAME);
+		SetNextState (GameState.ON_GAME);
 	}
 
 	public void ON_CLICK_CLEAR_GEM_FREE()

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public partial class N5GameMaster : LsState<N5GameMaster.q> {
+public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
     IEnumerator END_STATE() {
         // The reached wave is recorded and saved before any end effects play.
         N5Inven.Static.waveRecent   = currentWave;
@@ -47,7 +47,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q> {
         imageGameOver.gameObject.SetActive(false);
         LsEventListener.Broadcast("EVENT_UI_PRINCESS_ANIMATION", "idle");
         // The next state is set first and then entered.
-        SetNextState(q.GOTO_IDLE);
+        SetNextState(GameState.GOTO_IDLE);
         NextState();        
     }
 
@@ -463,7 +463,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q> {
         Sprite alertSprite                                      = Resources.Load<Sprite>(imagePath);
         imageBossAlert.sprite                                   = alertSprite;
         imageBossAlert.SetNativeSize();
-        if(GetState() == N5GameMaster.q.ON_GAME) {
+        if(GetState() == N5GameMaster.GameState.ON_GAME) {
             float zoomOriginal                                  = 0.0f;
             // This local camera shadows the orbitCamera field.
             OrbitCamera orbitCamera                             = Camera.main.GetComponent<OrbitCamera>();
@@ -595,7 +595,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q> {
         // Knight management requires the player to be idle, no tip on screen, the ON_GAME state
         // and no spell in progress.
         return isInIdle && N5Application.Static.CanUseManageKnight() && !tipObject.activeSelf && 
-               m_State == q.ON_GAME && !spellManager.OnSpell();
+               m_State == GameState.ON_GAME && !spellManager.OnSpell();
     }
 
     bool CanSpellHeal() {

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Control all the controllers of the game
 /// </summary>
-public partial class N5GameMaster : LsState<N5GameMaster.q>
+public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 {
     
     public enum KnightDisplay
@@ -13,7 +13,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
         CANNON = 2
     }
 
-    public enum q
+    public enum GameState
     {
         PREFARE = 0,
         IDLE = 1,

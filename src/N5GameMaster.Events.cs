@@ -8,7 +8,7 @@ using UnityEngine.Advertisements;
 using UnityEngine.Analytics;
 using UnityEngine.Events;
 
-public partial class N5GameMaster : LsState<N5GameMaster.q>
+public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 {
     public void OnCheckExplain(CheckEventArgs args)
     {
@@ -69,7 +69,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
     }
     new void OnApplicationPause(bool pauseStatus)
     {
-        if (GetState() == q.ON_GAME)
+        if (GetState() == GameState.ON_GAME)
         {
             if (pauseStatus)
             {
@@ -547,7 +547,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
         StopCoroutine("CoroutineAddHp");
         StartCoroutine("CoroutineAddHp", -inDamage);
 
-        if (m_State != q.END)
+        if (m_State != GameState.END)
         {
             if (princessHP == 0)
             {
@@ -616,7 +616,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 
     void EVENT_UI_SET_MOBMOVE_TIMER(float inTime, float inDuration)
     {
-        if (m_State == q.ON_GAME)
+        if (m_State == GameState.ON_GAME)
         {
             var timeMark = imageTimerMark.transform.localPosition;
 
@@ -715,7 +715,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 
     void EVENT_END_OF_GAME()
     {
-        SetNextState(q.END);
+        SetNextState(GameState.END);
     }
 
     void EVENT_MONSTER_APPROACH_WARNING(bool inEnable)
@@ -775,7 +775,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
         canSkillMeteoPerWave = true;
         canSkillSpearPerWave = true;
         haveReachedFinalWave = alreadyFinal;
-        SetNextState(q.BREAK);
+        SetNextState(GameState.BREAK);
     }
 
     void EVENT_NEXT_STAGE(int inStage)
@@ -800,13 +800,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
     void EVENT_START_GAME()
     {
         objectSmokeRoot.SetActive(false);
-        SetNextState(q.GOTO_READY);
+        SetNextState(GameState.GOTO_READY);
     }
 
     void EVENT_GOTO_IDLE()
     {
         objectSmokeRoot.SetActive(false);
-        SetNextState(q.GOTO_IDLE);
+        SetNextState(GameState.GOTO_IDLE);
     }
 
     void EVENT_ALL_CLEAR()
@@ -839,7 +839,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 
     void EVENT_PLAYER_STATE(N5UnitPlayer.al inState)
     {
-        if (m_State != q.ON_GAME)
+        if (m_State != GameState.ON_GAME)
         {
             return;
         }

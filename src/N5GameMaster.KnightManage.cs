@@ -7,7 +7,7 @@ using System.Text;
 using System.Linq;
 using Ds;
 
-public partial class N5GameMaster : LsState<N5GameMaster.q> {
+public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
 
 	#region - Public
 

@@ -6,7 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-public partial class N5GameMaster : LsState<N5GameMaster.q>
+public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 {
 //-------------------	private--------------------------------------	
 	void EVENT_UPGRADE_KNIGHT_CLOSE( int knightID)
@@ -122,7 +122,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		// Every running coroutine of this object, state loops included, is stopped before the
 		// state machine restarts from PREFARE.
 		StopAllCoroutines();	
-		SetNextState(q.PREFARE);
+		SetNextState(GameState.PREFARE);
 		NextState();
 	}
 
@@ -148,7 +148,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		if( spellManager.OnSpell() )
 			return;
 		
-		if(m_State != q.ON_GAME)
+		if(m_State != GameState.ON_GAME)
 			return;
 			
 		//터치 코드----
@@ -376,7 +376,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 
 		LsAdHelper.Static.LoadBanner();
 	
-		SetNextState(q.GOTO_IDLE);
+		SetNextState(GameState.GOTO_IDLE);
 		NextState();
 		yield return null;	
 	}
@@ -387,7 +387,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		if(!resultRoot.activeSelf)
 			startRoot.SetActive(true);
 		playerScript.transform.position = transformSpawnPlayer.position;
-		while(m_State == q.IDLE)
+		while(m_State == GameState.IDLE)
 		{	
 			if(!buttonContinue.gameObject.activeSelf)
 				buttonContinue.gameObject.SetActive(true);
@@ -452,7 +452,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		
 		playerScript.HideCannonDamageDigit(true);
 		
-		Goto(q.IDLE);	
+		Goto(GameState.IDLE);	
 	}
 	
 	//----------------------------------------------------------------------------------
@@ -516,7 +516,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		N5Application.Static.saveData.playTime++;
 		playerScript.HideCannonDamageDigit(false);
 		
-		Goto(q.READY);
+		Goto(GameState.READY);
 	}
 
 	//----------------------------------------------------------------------------------
@@ -524,7 +524,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 	{
 		yield return new WaitForSeconds(0.5f);
 		
-		SetNextState(q.ON_GAME);
+		SetNextState(GameState.ON_GAME);
 		playerScript.StartGame();
 		
 		if(N5Application.Static.IsDoneTip() == false)
@@ -702,7 +702,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		
 		
 		// Leaves BREAK only when another handler changes m_State.
-		while(m_State == q.BREAK)
+		while(m_State == GameState.BREAK)
 		{
 			yield return null;			
 		}
@@ -746,7 +746,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		enemyForce.SetNextState(N5EnemyForce.k.SPAWN );
 		playerScript.SetNextState(N5UnitPlayer.al.IDLE );
 		
-		SetNextState(q.ON_GAME);
+		SetNextState(GameState.ON_GAME);
 		
 		NextState();		
 	}
@@ -923,7 +923,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 		StartCoroutine( "CoroutineKnaightManageButton");
 		
 		EVENT_PLAYER_STATE( N5UnitPlayer.al.IDLE);
-		while(m_State == q.ON_GAME)
+		while(m_State == GameState.ON_GAME)
 		{
 			if(testFxMode == false)
 			{

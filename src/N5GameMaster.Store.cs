@@ -10,7 +10,7 @@ using UnityEngine.Analytics;
 using UnityEngine.SceneManagement;
 #endif
 
-public partial class N5GameMaster : LsState<N5GameMaster.q>
+public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 {
     public void ON_CLICK_STORE_GOLD()
     {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public partial class N5GameMaster : LsState<N5GameMaster.q> {
+public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
     /// <summary>
     /// When true, Start does not call StartGame, while the rest of the launch sequence still runs.
     /// </summary>

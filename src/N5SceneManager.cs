@@ -68,7 +68,7 @@ public class N5SceneManager : LsState<N5SceneManager.Scene>
 				{
 					return;
 				}
-				if (N5GameMaster.Static.GetState() == N5GameMaster.q.ON_GAME)
+				if (N5GameMaster.Static.GetState() == N5GameMaster.GameState.ON_GAME)
 				{
 					if (listCloseFunction.Count > 0)
 					{
@@ -79,7 +79,7 @@ public class N5SceneManager : LsState<N5SceneManager.Scene>
 						N5GameMaster.Static.pauseRoot.SetActive(true);
 					}
 				}
-				else if (N5GameMaster.Static.GetState() == N5GameMaster.q.IDLE)
+				else if (N5GameMaster.Static.GetState() == N5GameMaster.GameState.IDLE)
 				{
 					if (listCloseFunction.Count > 0)
 					{
@@ -90,7 +90,7 @@ public class N5SceneManager : LsState<N5SceneManager.Scene>
 						LsEventListener.Broadcast("EVENT_UI_EXIT");
 					}
 				}
-				else if (N5GameMaster.Static.GetState() == N5GameMaster.q.END && listCloseFunction.Count > 0)
+				else if (N5GameMaster.Static.GetState() == N5GameMaster.GameState.END && listCloseFunction.Count > 0)
 				{
 					listCloseFunction[listCloseFunction.Count - 1]();
 				}

@@ -65,7 +65,7 @@ namespace Game.Tests
 			Start();
 			Click("ON_CLICK_PLAY");
 			Host.Wait(6f);
-			Assert.Equal(N5GameMaster.q.IDLE, N5GameMaster.Static.GetState());
+			Assert.Equal(N5GameMaster.GameState.IDLE, N5GameMaster.Static.GetState());
 		}
 
 		/// <summary>A run from the configured first wave (before: what to do on the start screen first), waited until the player can aim (the first run plays the shooting tip first).</summary>

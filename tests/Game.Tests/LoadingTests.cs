@@ -33,7 +33,7 @@ namespace Game.Tests
 				filled = bar.fillAmount;
 			Assert.Equal(1f, filled);
 			Host.Wait(3f);
-			Assert.Equal(N5GameMaster.q.IDLE, N5GameMaster.Static.GetState());
+			Assert.Equal(N5GameMaster.GameState.IDLE, N5GameMaster.Static.GetState());
 			Assert.DoesNotContain("CanvasLoading", Screen());
 
 			PlayerPrefs.SetInt("LANGUAGE", (int)SystemLanguage.Korean);
@@ -94,7 +94,7 @@ namespace Game.Tests
 				Assert.Contains("UI/Event/Image", screen);
 				Assert.NotNull(N5GameMaster.Static.rawImagePopup.texture);
 				Assert.Contains("UI/NewArrive/Arrive1/Title: New knights have arrived!", screen);
-				Assert.NotEqual(N5GameMaster.q.IDLE, N5GameMaster.Static.GetState());
+				Assert.NotEqual(N5GameMaster.GameState.IDLE, N5GameMaster.Static.GetState());
 
 				Click("ON_CLICK_GOTO_EVENT_PAGE");
 				Assert.True(Logged("Application.OpenURL: http://www.config-server.example/event"));
@@ -103,7 +103,7 @@ namespace Game.Tests
 				Click("ON_CLICK_NEW_ARRIVE_CLOSE01");
 				Host.Wait(0.5f);
 				Assert.DoesNotContain("UI/Event", Screen());
-				Assert.Equal(N5GameMaster.q.IDLE, N5GameMaster.Static.GetState());
+				Assert.Equal(N5GameMaster.GameState.IDLE, N5GameMaster.Static.GetState());
 				Host.Key("Escape");
 				Assert.Contains("UI/Exit/Title: Quit the game?", Screen());
 
@@ -115,7 +115,7 @@ namespace Game.Tests
 				Assert.DoesNotContain("NewArrive", Screen());
 				Click("ON_CLICK_GOTO_EVENT_PAGE_CLOSE");
 				Host.Wait(0.5f);
-				Assert.Equal(N5GameMaster.q.IDLE, N5GameMaster.Static.GetState());
+				Assert.Equal(N5GameMaster.GameState.IDLE, N5GameMaster.Static.GetState());
 				Host.Key("Escape");
 				Assert.Contains("UI/ExitWithCross/Cross", Screen());
 				Click("ON_CLICK_GOTO_CROSS_PAGE");
@@ -154,7 +154,7 @@ namespace Game.Tests
 			Click("ON_CLICK_PLAY");
 			Host.Wait(6f);
 			N5GameMaster gm = N5GameMaster.Static;
-			Assert.Equal(N5GameMaster.q.IDLE, gm.GetState());
+			Assert.Equal(N5GameMaster.GameState.IDLE, gm.GetState());
 			string screen = Screen();
 			foreach (string line in new[] { "UI/Version: v6.3(73)", "UI/Start/Gold: 1.2K", "UI/Start/Gem: 56", "UI/Start/BestWave: 7", "UI/Start/PrincessLevel: 3", "UI/Bottom/Knights: 2", "UI/Start/Logo\n" })
 				Assert.Contains(line, screen);

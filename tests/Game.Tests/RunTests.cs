@@ -49,11 +49,11 @@ namespace Game.Tests
 			Assert.Contains("UI/Restart/Message: Restart from the first wave?", Screen());
 			Click("ON_CLICK_RESTART_CANCEL");
 			Assert.DoesNotContain("UI/Restart/", Screen());
-			Assert.Equal(N5GameMaster.q.IDLE, GM.GetState());
+			Assert.Equal(N5GameMaster.GameState.IDLE, GM.GetState());
 
 			Click("ON_CLICK_RESTART");
 			Click("ON_CLICK_RESTART_OK");
-			Assert.Equal(N5GameMaster.q.GOTO_READY, GM.GetState());
+			Assert.Equal(N5GameMaster.GameState.GOTO_READY, GM.GetState());
 			Host.Wait(4f);
 			Assert.True(GM.tipObject.activeSelf);
 			Assert.Equal(N5Config.Static.startCameraGameAngle, Camera.main.GetComponent<OrbitCamera>()._y, 3);
@@ -62,7 +62,7 @@ namespace Game.Tests
 				Host.Wait(0.1f);
 			Assert.NotEmpty(Knights());
 			Settle();
-			Assert.Equal(N5GameMaster.q.ON_GAME, GM.GetState());
+			Assert.Equal(N5GameMaster.GameState.ON_GAME, GM.GetState());
 			Assert.Contains("UI/Game/Wave: 1", Screen());
 
 			// Continue from a saved bonus wave starts at the next one, without the tip
@@ -73,7 +73,7 @@ namespace Game.Tests
 			Host.Wait(6f);
 			Click("ON_CLICK_CONTINUE");
 			Host.Wait(4f);
-			Assert.Equal(N5GameMaster.q.ON_GAME, GM.GetState());
+			Assert.Equal(N5GameMaster.GameState.ON_GAME, GM.GetState());
 			Assert.False(GM.tipObject.activeSelf);
 			Assert.Contains("UI/Game/Wave: 3", Screen());
 		}
@@ -237,7 +237,7 @@ namespace Game.Tests
 		public void ClearingTheWaveMovesOnToTheNext()
 		{
 			Run();
-			for (int i = 0; i < 20 && GM.GetState() == N5GameMaster.q.ON_GAME; i++)
+			for (int i = 0; i < 20 && GM.GetState() == N5GameMaster.GameState.ON_GAME; i++)
 			{
 				Shoot(0.5f, 300 + (i * 37) % 120);
 				Settle();

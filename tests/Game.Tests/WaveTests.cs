@@ -89,7 +89,7 @@ namespace Game.Tests
 			Assert.Contains("UI/Game/Wave: 2", next);
 			Assert.Contains("MOB_GOLD", next);
 			Assert.True(Gm.arrayLevelGrahpic[1].activeSelf);
-			Assert.Equal(N5GameMaster.q.ON_GAME, Gm.GetState());
+			Assert.Equal(N5GameMaster.GameState.ON_GAME, Gm.GetState());
 		}
 
 		[Fact]
@@ -180,7 +180,7 @@ namespace Game.Tests
 			int banners = Count("AdMob: banner Show");
 			Click("ON_CLICK_EXIT");
 			Host.Wait(4f);
-			Assert.Equal(N5GameMaster.q.IDLE, Gm.GetState());
+			Assert.Equal(N5GameMaster.GameState.IDLE, Gm.GetState());
 			Assert.Contains("UI/Start/Restart", Screen());
 			Assert.Equal(1, Count("AdMob: interstitial closed"));
 			Assert.Equal(banners + 1, Count("AdMob: banner Show"));
@@ -199,7 +199,7 @@ namespace Game.Tests
 			{
 				Fight(() => Gm.clearRoot.activeSelf);
 				Click("ON_CLICK_NEXT_WAVE");
-				Assert.True(Within(10f, () => Gm.GetState() == N5GameMaster.q.ON_GAME));
+				Assert.True(Within(10f, () => Gm.GetState() == N5GameMaster.GameState.ON_GAME));
 			}
 			Assert.True(Within(120f, () => Gm.resultRoot.activeSelf));
 			Host.Wait(1f);
@@ -216,7 +216,7 @@ namespace Game.Tests
 			Click("ON_CLICK_PLAY");
 			Host.Wait(6f);
 			Click("ON_CLICK_CONTINUE");
-			Assert.True(Within(10f, () => Gm.GetState() == N5GameMaster.q.ON_GAME));
+			Assert.True(Within(10f, () => Gm.GetState() == N5GameMaster.GameState.ON_GAME));
 			Assert.Contains("UI/Game/Wave: 3", Screen());
 		}
 	}
