@@ -3,13 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Turn-driven controller for the enemy grid. Each k value names a coroutine "&lt;NAME&gt;_STATE"
+/// Turn-driven controller for the enemy grid. Each EnemyForceState value names a coroutine "&lt;NAME&gt;_STATE"
 /// that LsState runs; every state ends by calling NextState after SetNextState has chosen what
 /// follows.
 /// </summary>
-public class N5EnemyForce : LsState<N5EnemyForce.k>
+public class N5EnemyForce : LsState<N5EnemyForce.EnemyForceState>
 {
-    public enum k
+    public enum EnemyForceState
     {
         SPAWN,
         ATTACK,
@@ -133,7 +133,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
         if( Input.GetKeyUp(KeyCode.Space) )
         {
             levelCurrent++;
-            SetNextState(k.MOVE);
+            SetNextState(EnemyForceState.MOVE);
         }
 	}
 
@@ -142,7 +142,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
         // Stops the coroutines of an earlier run, such as a leftover timer or boss-death sweep,
         // before spawning again.
         StopAllCoroutines();
-        Goto(k.SPAWN);
+        Goto(EnemyForceState.SPAWN);
     }
 
     public void StartGame()
@@ -316,7 +316,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
 
     public bool CanControlAim()
     {
-        return GetState() == k.ATTACK || GetState() == k.B_ATTACK;
+        return GetState() == EnemyForceState.ATTACK || GetState() == EnemyForceState.B_ATTACK;
     }
 
     public int CalculateTileX( float xPosition )
@@ -557,7 +557,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
                 return false;
             }
 
-            if( fromEnemy.GetState() == N5UnitBlock.af.STUN )
+            if( fromEnemy.GetState() == N5UnitBlock.BlockState.STUN )
             {
                 return false;
             }
@@ -665,7 +665,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
 
     void EVENT_END_OF_GAME()
     {
-        SetNextState(k.END);
+        SetNextState(EnemyForceState.END);
     }
 
     void EVENT_SPELL_START( N5Spell.Type inType )
@@ -700,20 +700,20 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
     /// </summary>
     void EVENT_ATTACK_STATE_END()
     {
-        if( m_State == k.ATTACK )
+        if( m_State == EnemyForceState.ATTACK )
         {
-            SetNextState(k.SPAWN);
+            SetNextState(EnemyForceState.SPAWN);
         }
 
-        if( m_State == k.B_ATTACK )
+        if( m_State == EnemyForceState.B_ATTACK )
         {
             if( currentSummonTurn > 0 )
             {
-                SetNextState(k.B_SUMMON_MOVE);
+                SetNextState(EnemyForceState.B_SUMMON_MOVE);
             }
             else
             {
-                SetNextState(k.B_BOSS_MOVE);
+                SetNextState(EnemyForceState.B_BOSS_MOVE);
             }
         }
     }
@@ -980,7 +980,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
         orbitCamera.enabled = false;
 
         yield return new WaitForSeconds(0.2f);
-        unitBlock.SetNextState(N5UnitBlock.af.CRASH_WALL);
+        unitBlock.SetNextState(N5UnitBlock.BlockState.CRASH_WALL);
         yield return new WaitForSeconds(0.8f);
         orbitCamera.enabled = true;
 
@@ -995,9 +995,9 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
         while( true )
         {
             // The countdown resets while the player is moving or has left an attack state. The
-            // enum comparison depends on the order of N5UnitPlayer.al.
-            bool endOfMoveTimer = ((int)N5GameMaster.Static.playerScript.GetState() >= (int)N5UnitPlayer.al.MOVE_FORWARD_START
-                || (m_State != k.ATTACK && m_State != k.B_ATTACK));
+            // enum comparison depends on the order of N5UnitPlayer.PlayerState.
+            bool endOfMoveTimer = ((int)N5GameMaster.Static.playerScript.GetState() >= (int)N5UnitPlayer.PlayerState.MOVE_FORWARD_START
+                || (m_State != EnemyForceState.ATTACK && m_State != EnemyForceState.B_ATTACK));
 
             if( endOfMoveTimer )
             {
@@ -1097,17 +1097,17 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
         {
             if( N5Data.Static.IsThereBossStage(wavelCurrent) )
             {
-                SetNextState(k.B_SPAWN);
+                SetNextState(EnemyForceState.B_SPAWN);
             }
             else
             {
-                SetNextState(k.BREAK);
+                SetNextState(EnemyForceState.BREAK);
             }
         }
         else
         {
             yield return new WaitForSeconds(0.5f);
-            SetNextState(k.MOVE);
+            SetNextState(EnemyForceState.MOVE);
         }
 
         NextState();
@@ -1117,7 +1117,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
     {
         // Works from the player side backward, so the front row moves out of the way before the
         // rows behind it try to enter.
-        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0 && m_State == k.MOVE; tileZ -- )
+        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0 && m_State == EnemyForceState.MOVE; tileZ -- )
         {
             for( int tileX = 0; tileX < constTileNumberWidth; tileX ++ )
             {
@@ -1139,7 +1139,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
                 
                 // Stops the column sweep once a crash or event has changed the state. The
                 // remaining rows do not move.
-                if( m_State != k.MOVE )
+                if( m_State != EnemyForceState.MOVE )
                 {
                     break;
                 }
@@ -1151,11 +1151,11 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
             }
         }
 
-        if( m_State != k.END )
+        if( m_State != EnemyForceState.END )
         {
             // Stuns last for one move phase. They are cleared only after this phase has skipped
             // those units.
-            SetNextState(k.ATTACK);
+            SetNextState(EnemyForceState.ATTACK);
             LsEventListener.Broadcast("EVENT_MONSTER_APPROACH_WARNING", CheckEnemyAlert());
 
             for( int tileZ = constTileNumberDepth - 1; tileZ >= 0; tileZ -- )
@@ -1163,9 +1163,9 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
                 for( int tileX = 0; tileX < constTileNumberWidth; tileX ++ )
                 {
                     N5UnitBlock fromEnemy = arrayEnemy[tileX, tileZ];
-                    if( fromEnemy && fromEnemy.GetState() == N5UnitBlock.af.STUN )
+                    if( fromEnemy && fromEnemy.GetState() == N5UnitBlock.BlockState.STUN )
                     {
-                        fromEnemy.SetNextState(N5UnitBlock.af.ALIVE);
+                        fromEnemy.SetNextState(N5UnitBlock.BlockState.ALIVE);
                     }
                 }
             }
@@ -1190,13 +1190,13 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
         N5CSVParserStage.Data stageData = N5Data.Static.GetStageDataFrom(waveSpawnEnd ? levelCurrent - 1 : levelCurrent);
         StartCoroutine("CoroutineSpawnTimeCheck");
 
-        while( m_State == k.ATTACK )
+        while( m_State == EnemyForceState.ATTACK )
         {
             // The turn ends early only when the board is empty and the player has come back to
             // idle.
-            if( IsThereAnyMonster() == false && N5GameMaster.Static.playerScript.GetState() == N5UnitPlayer.al.IDLE )
+            if( IsThereAnyMonster() == false && N5GameMaster.Static.playerScript.GetState() == N5UnitPlayer.PlayerState.IDLE )
             {
-                SetNextState(k.SPAWN);
+                SetNextState(EnemyForceState.SPAWN);
                 break;
             }
 
@@ -1236,7 +1236,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
 
         LsEventListener.Broadcast("EVENT_NEXT_WAVE", wavelCurrent, alreadyFinal);
 
-        while( m_State == k.BREAK )
+        while( m_State == EnemyForceState.BREAK )
         {
             yield return null;
         }
@@ -1245,7 +1245,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
 
     IEnumerator END_STATE()
     {
-        while( m_State == k.END )
+        while( m_State == EnemyForceState.END )
         {
             yield return null;
         }
@@ -1381,7 +1381,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
         unitBoss.gameObject.SetActive(true);
         yield return new WaitForSeconds(1f);
 
-        SetNextState(k.B_SUMMON);
+        SetNextState(EnemyForceState.B_SUMMON);
         NextState();
     }
 
@@ -1394,7 +1394,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
 
         if( IsBossBattleEnd() )
         {
-            SetNextState(k.B_END);
+            SetNextState(EnemyForceState.B_END);
         }
         else
         {
@@ -1407,14 +1407,14 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
             {
                 if( IsBossBattleEnd() )
                 {
-                    SetNextState(k.B_END);
+                    SetNextState(EnemyForceState.B_END);
                     break;
                 }
                 string prefabName = dataBoss.arraySummon_prefab[Random.Range(0, dataBoss.arraySummon_prefab.Length)];
                 yield return StartCoroutine("CoroutineSummon", prefabName);
             }
 
-            SetNextState(k.B_ATTACK);
+            SetNextState(EnemyForceState.B_ATTACK);
         }
 
         NextState();
@@ -1422,7 +1422,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
 
     IEnumerator B_SUMMON_MOVE_STATE()
     {
-        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0 && m_State == k.B_SUMMON_MOVE; tileZ -- )
+        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0 && m_State == EnemyForceState.B_SUMMON_MOVE; tileZ -- )
         {
             for( int tileX = 0; tileX < constTileNumberWidth; tileX ++ )
             {
@@ -1440,7 +1440,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
                 }
 
                 
-                if( m_State != k.B_SUMMON_MOVE )
+                if( m_State != EnemyForceState.B_SUMMON_MOVE )
                 {
                     break;
                 }
@@ -1453,9 +1453,9 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
         }
 
         // An end of the fight during movement takes priority over returning to summoning.
-        if( m_State != k.B_END )
+        if( m_State != EnemyForceState.B_END )
         {
-            SetNextState(k.B_SUMMON);
+            SetNextState(EnemyForceState.B_SUMMON);
             LsEventListener.Broadcast("EVENT_MONSTER_APPROACH_WARNING", CheckEnemyAlert());
         }
 
@@ -1472,7 +1472,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
         N5CSVParserBoss.Data dataBoss = N5Data.Static.GetBossData(wavelCurrent);
         currentSummonTurn = dataBoss.summon_turn;
 
-        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0 && m_State == k.B_BOSS_MOVE; tileZ -- )
+        for( int tileZ = constTileNumberDepth - 1; tileZ >= 0 && m_State == EnemyForceState.B_BOSS_MOVE; tileZ -- )
         {
             for( int tileX = 0; tileX < constTileNumberWidth; tileX ++ )
             {
@@ -1490,7 +1490,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
                 }
 
                 
-                if( m_State != k.B_BOSS_MOVE )
+                if( m_State != EnemyForceState.B_BOSS_MOVE )
                 {
                     break;
                 }
@@ -1502,9 +1502,9 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
             }
         }
 
-        if( m_State != k.B_END )
+        if( m_State != EnemyForceState.B_END )
         {
-            SetNextState(k.B_ATTACK);
+            SetNextState(EnemyForceState.B_ATTACK);
             LsEventListener.Broadcast("EVENT_MONSTER_APPROACH_WARNING", CheckEnemyAlert());
         }
 
@@ -1521,21 +1521,21 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
         StartCoroutine("CoroutineSpawnTimeCheck");
 
         float timeAccumulated = 0f;
-        while( m_State == k.B_ATTACK )
+        while( m_State == EnemyForceState.B_ATTACK )
         {
             // The state is set again on every frame until the loop exits. It leaves through the
             // next NextState that is checked.
-            bool isStateEnd = (IsBossBattleEnd() && N5GameMaster.Static.playerScript.GetState() == N5UnitPlayer.al.IDLE);
+            bool isStateEnd = (IsBossBattleEnd() && N5GameMaster.Static.playerScript.GetState() == N5UnitPlayer.PlayerState.IDLE);
 
             if( isStateEnd )
             {
                 if( currentSummonTurn > 0 )
                 {
-                    SetNextState(k.B_SUMMON_MOVE);
+                    SetNextState(EnemyForceState.B_SUMMON_MOVE);
                 }
                 else
                 {
-                    SetNextState(k.B_BOSS_MOVE);
+                    SetNextState(EnemyForceState.B_BOSS_MOVE);
                 }
             }
 
@@ -1566,7 +1566,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.k>
 
         yield return new WaitForSeconds(1.5f);
         
-        SetNextState(k.BREAK);
+        SetNextState(EnemyForceState.BREAK);
         NextState();
 
         yield return null;

@@ -453,8 +453,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 	/// </summary>
 	private IEnumerator CoroutineCheckSkillButton()
 	{
-		N5EnemyForce.k preStateEnemy = N5EnemyForce.k.END;
-		N5UnitPlayer.al preStatePlayer = N5UnitPlayer.al.END;
+		N5EnemyForce.EnemyForceState preStateEnemy = N5EnemyForce.EnemyForceState.END;
+		N5UnitPlayer.PlayerState preStatePlayer = N5UnitPlayer.PlayerState.END;
 
     GameSaveData saveData = N5Application.Static.saveData;
 

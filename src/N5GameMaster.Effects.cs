@@ -571,7 +571,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
         bool isOk                                               = enemyForce.IsThereAnyMonsterOnSpearTrap(spearTrapIndex) &&
                                                                   canSkillSpearPerWave && 
                                                                   N5Application.Static.CanUseSpear() &&
-                                                                  playerScript.GetState() == N5UnitPlayer.al.IDLE && 
+                                                                  playerScript.GetState() == N5UnitPlayer.PlayerState.IDLE && 
                                                                   spellManager.CanSpell(N5Spell.Type.SPEAR_TRAP);
         // While the spear guide is shown, the button is enabled regardless of the other checks.
         isOk                                                   = isOk || rootGuideSkillSpear.activeSelf;
@@ -591,7 +591,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
     }
 
     bool CanManageKnight() {
-        bool isInIdle                                           = playerScript.GetState() == N5UnitPlayer.al.IDLE;
+        bool isInIdle                                           = playerScript.GetState() == N5UnitPlayer.PlayerState.IDLE;
         // Knight management requires the player to be idle, no tip on screen, the ON_GAME state
         // and no spell in progress.
         return isInIdle && N5Application.Static.CanUseManageKnight() && !tipObject.activeSelf && 

@@ -252,7 +252,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
             if (saveData.guideUseKnightManageDisplay < N5Config.Static.displayKnightManageUseGuideCount)
             {
-                if (playerScript.GetState() == N5UnitPlayer.al.IDLE || playerScript.GetState() == N5UnitPlayer.al.AIM)
+                if (playerScript.GetState() == N5UnitPlayer.PlayerState.IDLE || playerScript.GetState() == N5UnitPlayer.PlayerState.AIM)
                 {
                     rootGuideKnightManageButton.SetActive(true);
                     playerScript.CancelAim();
@@ -837,7 +837,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         StartCoroutine(CoroutineMsg(imageMsgNice, 0.5f));
     }
 
-    void EVENT_PLAYER_STATE(N5UnitPlayer.al inState)
+    void EVENT_PLAYER_STATE(N5UnitPlayer.PlayerState inState)
     {
         if (m_State != GameState.ON_GAME)
         {
@@ -845,7 +845,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         }
 
 
-        if (inState == N5UnitPlayer.al.IDLE)
+        if (inState == N5UnitPlayer.PlayerState.IDLE)
         {
             bool displayShootTip = gameStarted && enemyForce.IsThereAnyMonster()
                                     && !onMessage && currentWave == 1
@@ -865,7 +865,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
             }
         }
 
-        if (inState == N5UnitPlayer.al.AIM)
+        if (inState == N5UnitPlayer.PlayerState.AIM)
         {
             if (imageWarningMobApproach.gameObject.activeSelf)
             {
@@ -879,7 +879,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
             }
         }
 
-        if (inState == N5UnitPlayer.al.ATTACK)
+        if (inState == N5UnitPlayer.PlayerState.ATTACK)
         {
             playerShotCount++;
         }

@@ -186,7 +186,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 		Vector3 positionDistanceSwap = clickPosition - movePosition;
 				
 		//////////////////////
-		if(playerScript.GetState() == N5UnitPlayer.al.WAIT || playerScript.GetState() == N5UnitPlayer.al.ATTACK )
+		if(playerScript.GetState() == N5UnitPlayer.PlayerState.WAIT || playerScript.GetState() == N5UnitPlayer.PlayerState.ATTACK )
 		{
 			// The test uses movePosition, the last Moved point, not releasePosition.
 			if(isRetreat && Mathf.Abs(positionDistanceSwap.y) > Mathf.Abs(positionDistanceSwap.x) && positionDistanceSwap.y > 160.0f && playerScript.IsHitGround(movePosition) )
@@ -560,7 +560,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 	private IEnumerator BREAK_STATE()
 	{
 		// Clear flow waits until the player is idle and every added unit has left the field.
-		while(playerScript.GetState() != N5UnitPlayer.al.IDLE || playerScript.IsThereAddUnitInField() )
+		while(playerScript.GetState() != N5UnitPlayer.PlayerState.IDLE || playerScript.IsThereAddUnitInField() )
 		{
 			yield return null;		
 		}
@@ -743,8 +743,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 	
 		LsEventListener.Broadcast("EVENT_PLAY_SOUND_BGM", SOUND_BGM.BGM_1);
 		
-		enemyForce.SetNextState(N5EnemyForce.k.SPAWN );
-		playerScript.SetNextState(N5UnitPlayer.al.IDLE );
+		enemyForce.SetNextState(N5EnemyForce.EnemyForceState.SPAWN );
+		playerScript.SetNextState(N5UnitPlayer.PlayerState.IDLE );
 		
 		SetNextState(GameState.ON_GAME);
 		
@@ -902,7 +902,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 		
 		playerScript.SetDontRetreat(true);
 		playerScript.Attack();
-		while(playerScript.GetState() != N5UnitPlayer.al.IDLE)
+		while(playerScript.GetState() != N5UnitPlayer.PlayerState.IDLE)
 			yield return null;
 						
 		// Marks the tutorial done so IsDoneTip skips it on later matches.
@@ -922,7 +922,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 		StartCoroutine( "CoroutineCheckSkillButton");
 		StartCoroutine( "CoroutineKnaightManageButton");
 		
-		EVENT_PLAYER_STATE( N5UnitPlayer.al.IDLE);
+		EVENT_PLAYER_STATE( N5UnitPlayer.PlayerState.IDLE);
 		while(m_State == GameState.ON_GAME)
 		{
 			if(testFxMode == false)

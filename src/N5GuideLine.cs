@@ -6,9 +6,9 @@ using System.Collections.Generic;
 /// Aiming guide: a row of dots that scrolls along the aim direction and stops short of the first
 /// wall or enemy, with an end marker at the stop point.
 /// </summary>
-public class N5GuideLine : LsState<N5GuideLine.aa>
+public class N5GuideLine : LsState<N5GuideLine.GuideLineState>
 {
-    public enum aa
+    public enum GuideLineState
     {
         DISABLE = 0,
         AIMMING,
@@ -75,7 +75,7 @@ public class N5GuideLine : LsState<N5GuideLine.aa>
         // Clears any state coroutine left from before the object was disabled, so only one loop
         // runs after re-enabling.
         StopAllCoroutines();
-        this.Goto(aa.DISABLE);
+        this.Goto(GuideLineState.DISABLE);
     }
 
     void Update()
@@ -86,7 +86,7 @@ public class N5GuideLine : LsState<N5GuideLine.aa>
     public void Aiming()
     {
         startPosition = transformArrow.position;
-        SetNextState(aa.AIMMING);       
+        SetNextState(GuideLineState.AIMMING);       
     }
 
     /// <summary>
@@ -137,7 +137,7 @@ public class N5GuideLine : LsState<N5GuideLine.aa>
         endObject.SetActive(false);
 
 		
-        while (m_State == aa.DISABLE)
+        while (m_State == GuideLineState.DISABLE)
         {
             yield return null;
         }
@@ -163,7 +163,7 @@ public class N5GuideLine : LsState<N5GuideLine.aa>
 
         float tmRadius = N5Config.Static.unitRadius;
 
-        while(m_State == aa.AIMMING)
+        while(m_State == GuideLineState.AIMMING)
         {
             RaycastHit hitData;
             // A sphere of unitRadius is cast rather than a ray, so the guide stops where a unit of

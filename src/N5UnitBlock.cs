@@ -3,10 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Block enemy driven by the N5Unit state machine over af; each state's coroutine is named after
+/// Block enemy driven by the N5Unit state machine over BlockState; each state's coroutine is named after
 /// the state with a _STATE suffix.
 /// </summary>
-public class N5UnitBlock : N5Unit<N5UnitBlock.af>
+public class N5UnitBlock : N5Unit<N5UnitBlock.BlockState>
 {
     public enum Type
     {
@@ -37,7 +37,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
         LEFT
     }
 
-    public enum af
+    public enum BlockState
     {
         READY = 0,
         ALIVE,
@@ -202,7 +202,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
         if (imageHP)
             imageHP.fillAmount = 1.0f;
 
-        Goto(af.READY);
+        Goto(BlockState.READY);
 
         // Listeners are added on every enable; the base class or event system is expected to avoid
         // duplicate registration.
@@ -330,7 +330,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
                 // 분신 처리 (확률, 생성 스킬 및 개수)
                 if (unitBase.HaveSkill(N5UnitMyBase.SkillType.CLONE))
                 {
-                    if (unitBase.GetState() == N5UnitMyBase.aj.FIRE)
+                    if (unitBase.GetState() == N5UnitMyBase.MyBaseState.FIRE)
                     {
                         LsEventListener.Broadcast("EVENT_CLONE_KNIGHT", unitBase);
                     }
@@ -339,7 +339,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
                 // 점핑 처리 (확률, 끢)
                 if (unitBase.HaveSkill(N5UnitMyBase.SkillType.JUMP_OVER))
                 {
-                    if (unitBase.GetState() == N5UnitMyBase.aj.FIRE)
+                    if (unitBase.GetState() == N5UnitMyBase.MyBaseState.FIRE)
                     {
                         unitBase.TryJumpOver(this);
                     }
@@ -350,14 +350,14 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
                 {
                     if (unitBase.HaveSkill(N5UnitMyBase.SkillType.STUN))
                     {
-                        if (unitBase.GetState() == N5UnitMyBase.aj.FIRE)
+                        if (unitBase.GetState() == N5UnitMyBase.MyBaseState.FIRE)
                         {
                             int stunPercent = unitBase.GetSkillValue_1(N5UnitMyBase.SkillType.STUN);
                             // The modulo gives a roll of 0 to 99, so stunPercent 25 succeeds for
                             // about 25 of 100 rolls; 0 never and 100 or more always succeed.
                             if (Random.Range(0, int.MaxValue) % 100 < stunPercent)
                             {
-                                SetNextState(af.STUN);
+                                SetNextState(BlockState.STUN);
                             }
                         }
                     }
@@ -366,7 +366,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
                 // 전이 처리 (확률, 감소 비율, 점점 감소)
                 if (unitBase.HaveSkill(N5UnitMyBase.SkillType.TRANSFER))
                 {
-                    if (unitBase.GetState() == N5UnitMyBase.aj.FIRE)
+                    if (unitBase.GetState() == N5UnitMyBase.MyBaseState.FIRE)
                     {
                         int transferPercent = unitBase.GetSkillValue_1(N5UnitMyBase.SkillType.TRANSFER);
                         if (Random.Range(0, int.MaxValue) % 100 < transferPercent)
@@ -471,7 +471,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
 
     void EVENT_END_OF_DEAD_CAMERA()
     {
-        SetNextState(af.DEAD);
+        SetNextState(BlockState.DEAD);
     }
 
     void EVENT_CHANGED_RTSHADOW_OPTION(bool rtShadowEnabled)
@@ -498,7 +498,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
 
             textHP.enabled = false;
 
-            SetNextState(af.DEAD);
+            SetNextState(BlockState.DEAD);
         }
 
         if (Time.realtimeSinceStartup - prevDemageTime > constDemageSkipTime)
@@ -567,7 +567,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
 
         while (true)
         {
-            if (unitBase.GetState() != N5UnitMyBase.aj.FIRE)
+            if (unitBase.GetState() != N5UnitMyBase.MyBaseState.FIRE)
                 break;
 
             tileXCurrnt += propagateDirectionX;
@@ -698,7 +698,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
         LsEventListener.Broadcast("EVENT_ACTION_DEAD_CAMERA", collideTransform, transform, damagedBy);
 
         // Held here until the dead-camera event moves the state to DEAD.
-        while (m_State == af.DEAD_CAMERA)
+        while (m_State == BlockState.DEAD_CAMERA)
         {
             // 사망 시점까지 대기
             yield return null;
@@ -741,7 +741,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
 
         // Wobble continues until some other code changes the state; STUN has no timeout of its
         // own.
-        while (m_State == af.STUN)
+        while (m_State == BlockState.STUN)
         {
             yield return null;
         }

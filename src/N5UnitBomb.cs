@@ -62,7 +62,7 @@ public class N5UnitBomb : N5UnitBlock
     #region READY
     IEnumerator READY_STATE()
     {
-        while (m_State == af.READY)
+        while (m_State == BlockState.READY)
         {
             yield return null;
         }
@@ -73,7 +73,7 @@ public class N5UnitBomb : N5UnitBlock
     #region ALIVE
     IEnumerator ALIVE_STATE()
     {
-        while (m_State == af.ALIVE)
+        while (m_State == BlockState.ALIVE)
         {
             // 살아있다고 하는 상태는 사실 겉에서는 아무것도 없다.
             // Collision 되면 Dead 상태에서 처리!
@@ -98,7 +98,7 @@ public class N5UnitBomb : N5UnitBlock
         foreach (var aFxControl in arrayFx)
             aFxControl.Stop();
 
-        while (m_State == af.DEAD)
+        while (m_State == BlockState.DEAD)
         {
             // 치명타 & 일반 Particle 있음!
             yield return null;

@@ -47,15 +47,15 @@ public class N5UnitKnightJail : N5UnitBlock
     {
         yield return null;
 
-        if (m_State == af.READY)
-            SetNextState(af.ALIVE);
+        if (m_State == BlockState.READY)
+            SetNextState(BlockState.ALIVE);
         NextState();
     }
     #endregion
     #region ALIVE
     IEnumerator ALIVE_STATE()
     {
-        while (m_State == af.ALIVE)
+        while (m_State == BlockState.ALIVE)
         {
             yield return null;
         }

@@ -43,8 +43,8 @@ public class N5UnitMonster : N5UnitBlock
     {
         yield return null;
 
-        if (m_State == af.READY)
-            SetNextState(af.ALIVE);
+        if (m_State == BlockState.READY)
+            SetNextState(BlockState.ALIVE);
         NextState();
     }
     #endregion
@@ -52,7 +52,7 @@ public class N5UnitMonster : N5UnitBlock
     IEnumerator ALIVE_STATE()
     {
         // 충돌하면 Damage 가 DEAD 로 보낸다
-        while (m_State == af.ALIVE)
+        while (m_State == BlockState.ALIVE)
         {
             yield return null;
         }
@@ -66,7 +66,7 @@ public class N5UnitMonster : N5UnitBlock
         if (typeMob == Type.BOSS && !deadCameraDone && Camera.main && Camera.main.GetComponent<OrbitCamera>())
         {
             deadCameraDone = true;
-            Goto(af.DEAD_CAMERA);
+            Goto(BlockState.DEAD_CAMERA);
             yield break;
         }
 

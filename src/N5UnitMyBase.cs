@@ -6,9 +6,9 @@ using System.Collections;
 /// 벽과 몬스터에 튕긴다. 근처 벽(N5CollideWallNear)에 닿으면 착지해 플레이어에게 알리고 풀로 돌아간다.
 /// 스킬 번호 (knight 표 skill_type): 1 CRITICAL, 2 CLONE, 3 JUMP_OVER, 4 STUN, 5 TRANSFER.
 /// </summary>
-public class N5UnitMyBase : N5Unit<N5UnitMyBase.aj>
+public class N5UnitMyBase : N5Unit<N5UnitMyBase.MyBaseState>
 {
-    public enum aj
+    public enum MyBaseState
     {
         READY = 0,
         FIRE,
@@ -62,7 +62,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.aj>
     {
         base.OnEnable();
         landed = false;
-        SetNextState(aj.READY);
+        SetNextState(MyBaseState.READY);
     }
 
     static SkillType ToSkillType(int inValue)
@@ -182,7 +182,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.aj>
         lastVelocity = inDirection.normalized * CurrentSpeed();
         rigidBodyCache.velocity = lastVelocity;
 
-        Goto(aj.FIRE);
+        Goto(MyBaseState.FIRE);
     }
 
     /// <summary>
@@ -190,8 +190,8 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.aj>
     /// </summary>
     public void Retreat()
     {
-        if (m_State == aj.FIRE)
-            SetNextState(aj.RETURN);
+        if (m_State == MyBaseState.FIRE)
+            SetNextState(MyBaseState.RETURN);
     }
 
     /// <summary>
@@ -204,7 +204,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.aj>
             colliderCache.enabled = false;
         rigidBodyCache.velocity = Vector3.zero;
         rigidBodyCache.isKinematic = true;
-        Goto(aj.WALK);
+        Goto(MyBaseState.WALK);
     }
 
     /// <summary>
@@ -212,7 +212,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.aj>
     /// </summary>
     public void TryJumpOver(N5UnitBlock inTarget)
     {
-        if (m_State != aj.FIRE || !HaveSkill(SkillType.JUMP_OVER))
+        if (m_State != MyBaseState.FIRE || !HaveSkill(SkillType.JUMP_OVER))
             return;
         if (Random.Range(0, int.MaxValue) % 100 >= GetSkillValue_1(SkillType.JUMP_OVER))
             return;
@@ -232,7 +232,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.aj>
 
     void OnCollisionEnter(Collision inCollision)
     {
-        if (m_State != aj.FIRE || landed)
+        if (m_State != MyBaseState.FIRE || landed)
             return;
 
         if (inCollision.collider.GetComponent<N5CollideWallNear>() || inCollision.gameObject.GetComponent<N5CollideWallNear>())
@@ -257,7 +257,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.aj>
 
     void Arrive(bool isLanded)
     {
-        SetNextState(aj.END);
+        SetNextState(MyBaseState.END);
         if (owner)
             owner.OnKnightBack(this, isLanded);
         LsObjectPool.Static.Return(gameObject);
@@ -275,7 +275,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.aj>
     IEnumerator FIRE_STATE()
     {
         float timeAccum = 0.0f;
-        while (m_State == aj.FIRE)
+        while (m_State == MyBaseState.FIRE)
         {
             if (landed)
             {
@@ -306,12 +306,12 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.aj>
                     Arrive(true);
                     yield break;
                 }
-                SetNextState(aj.RETURN);
+                SetNextState(MyBaseState.RETURN);
             }
 
             timeAccum += Time.deltaTime;
             if (timeAccum > maxFlyTime)
-                SetNextState(aj.RETURN);
+                SetNextState(MyBaseState.RETURN);
 
             yield return null;
         }
@@ -327,7 +327,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.aj>
         rigidBodyCache.velocity = Vector3.zero;
         rigidBodyCache.isKinematic = true;
 
-        while (m_State == aj.RETURN)
+        while (m_State == MyBaseState.RETURN)
         {
             if (MoveToOwner(speed * 2.0f))
                 break;
@@ -342,14 +342,14 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.aj>
     {
         yield return new WaitForSeconds(0.5f);
 
-        while (m_State == aj.WALK)
+        while (m_State == MyBaseState.WALK)
         {
             if (MoveToOwner(walkSpeed))
                 break;
             yield return null;
         }
 
-        SetNextState(aj.END);
+        SetNextState(MyBaseState.END);
         if (owner)
             owner.OnAddUnitArrive(this);
         LsObjectPool.Static.Return(gameObject);

@@ -9,9 +9,9 @@ using System.Collections.Generic;
 /// EVENT_ATTACK_STATE_END 를 보낸다. MOVE_FORWARD_START 이후가 "이동 중" (N5EnemyForce 타이머가 이 순서에 의존).
 /// 자식에 N5GuideLine 이 있으면 조준선으로 쓴다. 기사 prefab 은 knight 표 Prefabs 이름으로 풀에서 꺼낸다.
 /// </summary>
-public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
+public class N5UnitPlayer : N5Unit<N5UnitPlayer.PlayerState>
 {
-    public enum al
+    public enum PlayerState
     {
         IDLE = 0,
         AIM,
@@ -80,7 +80,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
     {
         base.OnEnable();
         StopAllCoroutines();
-        Goto(al.IDLE);
+        Goto(PlayerState.IDLE);
     }
 
     void OnDestroy()
@@ -125,12 +125,12 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
         DisplayRecallTip(false);
 
         if (guideLine)
-            guideLine.SetNextState(N5GuideLine.aa.DISABLE);
+            guideLine.SetNextState(N5GuideLine.GuideLineState.DISABLE);
 
         if (gameObject.activeInHierarchy)
-            Goto(al.IDLE);
+            Goto(PlayerState.IDLE);
         else
-            SetNextState(al.IDLE);
+            SetNextState(PlayerState.IDLE);
     }
 
     public void StartGame()
@@ -162,7 +162,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
     #region Aim
     public bool CanConrolAim()
     {
-        return m_State == al.IDLE;
+        return m_State == PlayerState.IDLE;
     }
 
     /// <summary>
@@ -195,14 +195,14 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
 
     public bool StartAim(Vector3 inScreenPosition)
     {
-        if (m_State != al.IDLE && m_State != al.AIM)
+        if (m_State != PlayerState.IDLE && m_State != PlayerState.AIM)
             return false;
 
         aimStartScreen = inScreenPosition;
         aimValid = false;
         aimLocked = false;
         aimDirection = Vector3.forward;
-        SetNextState(al.AIM);
+        SetNextState(PlayerState.AIM);
 
         if (guideLine)
         {
@@ -217,7 +217,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
     /// </summary>
     public void Drag(Vector3 inScreenPosition)
     {
-        if (m_State != al.AIM || aimLocked)
+        if (m_State != PlayerState.AIM || aimLocked)
             return;
 
         Vector3 delta = inScreenPosition - aimStartScreen;
@@ -244,10 +244,10 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
         aimLocked = false;
 
         if (guideLine)
-            guideLine.SetNextState(N5GuideLine.aa.DISABLE);
+            guideLine.SetNextState(N5GuideLine.GuideLineState.DISABLE);
 
-        if (m_State == al.AIM)
-            SetNextState(al.IDLE);
+        if (m_State == PlayerState.AIM)
+            SetNextState(PlayerState.IDLE);
     }
 
     /// <summary>
@@ -255,13 +255,13 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
     /// </summary>
     public void Attack()
     {
-        if (m_State != al.AIM)
+        if (m_State != PlayerState.AIM)
             return;
 
         if (guideLine)
-            guideLine.SetNextState(N5GuideLine.aa.DISABLE);
+            guideLine.SetNextState(N5GuideLine.GuideLineState.DISABLE);
 
-        SetNextState(aimValid ? al.ATTACK : al.IDLE);
+        SetNextState(aimValid ? PlayerState.ATTACK : PlayerState.IDLE);
         aimLocked = false;
     }
     #endregion
@@ -380,7 +380,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
 
     bool OnShot()
     {
-        return m_State == al.ATTACK || m_State == al.WAIT;
+        return m_State == PlayerState.ATTACK || m_State == PlayerState.WAIT;
     }
 
     void EVENT_UNIT_RETREAT()
@@ -564,8 +564,8 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
     #region State
     IEnumerator IDLE_STATE()
     {
-        LsEventListener.Broadcast("EVENT_PLAYER_STATE", al.IDLE);
-        while (m_State == al.IDLE)
+        LsEventListener.Broadcast("EVENT_PLAYER_STATE", PlayerState.IDLE);
+        while (m_State == PlayerState.IDLE)
         {
             yield return null;
         }
@@ -574,8 +574,8 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
 
     IEnumerator AIM_STATE()
     {
-        LsEventListener.Broadcast("EVENT_PLAYER_STATE", al.AIM);
-        while (m_State == al.AIM)
+        LsEventListener.Broadcast("EVENT_PLAYER_STATE", PlayerState.AIM);
+        while (m_State == PlayerState.AIM)
         {
             yield return null;
         }
@@ -590,7 +590,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
         killCountShot = 0;
         timeShot = 0.0f;
 
-        LsEventListener.Broadcast("EVENT_PLAYER_STATE", al.ATTACK);
+        LsEventListener.Broadcast("EVENT_PLAYER_STATE", PlayerState.ATTACK);
         LsEventListener.Broadcast("EVENT_PLAYER_FIRED");
 
         FireCannons();
@@ -602,7 +602,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
 
         foreach (int tableId in listId)
         {
-            if (m_State != al.ATTACK || retreatRequested)
+            if (m_State != PlayerState.ATTACK || retreatRequested)
                 break;
 
             FireKnight(tableId, GetFirePosition(), direction, false);
@@ -616,24 +616,24 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
             }
         }
 
-        if (m_State == al.ATTACK)
-            SetNextState(al.WAIT);
+        if (m_State == PlayerState.ATTACK)
+            SetNextState(PlayerState.WAIT);
         NextState();
     }
 
     IEnumerator WAIT_STATE()
     {
-        LsEventListener.Broadcast("EVENT_PLAYER_STATE", al.WAIT);
+        LsEventListener.Broadcast("EVENT_PLAYER_STATE", PlayerState.WAIT);
 
         bool canShowRecallTip = N5Application.Static == null
             || N5Application.Static.saveData.maxWave <= N5Config.Static.displayRecallTipStage;
 
-        while (m_State == al.WAIT)
+        while (m_State == PlayerState.WAIT)
         {
             listFired.RemoveAll(unit => !unit || !unit.gameObject.activeInHierarchy);
             if (listFired.Count == 0 && cannonFiring <= 0 && listCloneRequest.Count == 0)
             {
-                SetNextState(al.MOVE_FORWARD_START);
+                SetNextState(PlayerState.MOVE_FORWARD_START);
                 break;
             }
 
@@ -653,34 +653,34 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
 
     IEnumerator MOVE_FORWARD_START_STATE()
     {
-        LsEventListener.Broadcast("EVENT_PLAYER_STATE", al.MOVE_FORWARD_START);
+        LsEventListener.Broadcast("EVENT_PLAYER_STATE", PlayerState.MOVE_FORWARD_START);
 
         if (hasLanding)
         {
             Vector3 target = transform.position;
             target.x = ClampFieldX(landingX);
-            while (m_State == al.MOVE_FORWARD_START && transform.position != target)
+            while (m_State == PlayerState.MOVE_FORWARD_START && transform.position != target)
             {
                 transform.position = Vector3.MoveTowards(transform.position, target, moveSpeed * Time.deltaTime);
                 yield return null;
             }
         }
 
-        if (m_State == al.MOVE_FORWARD_START)
-            SetNextState(al.MOVE_FORWARD);
+        if (m_State == PlayerState.MOVE_FORWARD_START)
+            SetNextState(PlayerState.MOVE_FORWARD);
         NextState();
     }
 
     IEnumerator MOVE_FORWARD_STATE()
     {
-        LsEventListener.Broadcast("EVENT_PLAYER_STATE", al.MOVE_FORWARD);
+        LsEventListener.Broadcast("EVENT_PLAYER_STATE", PlayerState.MOVE_FORWARD);
 
         N5EnemyForce enemyForce = GetEnemyForce();
         if (killCountShot > 0 && enemyForce && !enemyForce.IsThereAnyMonster())
             LsEventListener.Broadcast("EVENT_ALL_CLEAR");
 
-        if (m_State == al.MOVE_FORWARD)
-            SetNextState(al.IDLE);
+        if (m_State == PlayerState.MOVE_FORWARD)
+            SetNextState(PlayerState.IDLE);
 
         // 한 번의 공격이 끝났다 (적의 턴으로)
         LsEventListener.Broadcast("EVENT_ATTACK_STATE_END");

@@ -61,7 +61,7 @@ public class OrbitCamera : MonoBehaviour
         while (Time.realtimeSinceStartup - timeStart < deadCameraTime)
             yield return null;
 
-        if (inBlock && inBlock.GetState() == N5UnitBlock.af.DEAD_CAMERA)
+        if (inBlock && inBlock.GetState() == N5UnitBlock.BlockState.DEAD_CAMERA)
             LsEventListener.BroadcastToTarget("EVENT_END_OF_DEAD_CAMERA", inBlock.gameObject);
     }
 }

@@ -23,7 +23,7 @@ namespace Game.Tests
 				Host.Wait(0.1f);
 				if (GM.levelupRoot.activeSelf)
 					Click("ON_CLICK_TOUCH_EMPTY_SPACE");
-				if (Player.GetState() == N5UnitPlayer.al.IDLE && GM.enemyForce.CanControlAim())
+				if (Player.GetState() == N5UnitPlayer.PlayerState.IDLE && GM.enemyForce.CanControlAim())
 					return;
 			}
 		}
@@ -105,17 +105,17 @@ namespace Game.Tests
 			// a touch that leaves the ground cancels; a release off the ground does not fire
 			Host.Swipe(360, 300, 360, 1270, 0.3f);
 			Host.Wait(0.5f);
-			Assert.Equal(N5UnitPlayer.al.IDLE, Player.GetState());
+			Assert.Equal(N5UnitPlayer.PlayerState.IDLE, Player.GetState());
 			Assert.Empty(Knights());
 
 			Touch(360, 300, TouchPhase.Began);
 			for (int y = 310; y <= 500; y += 10)
 				Touch(360 + (y - 300), y, TouchPhase.Moved);
-			Assert.Equal(N5UnitPlayer.al.AIM, Player.GetState());
+			Assert.Equal(N5UnitPlayer.PlayerState.AIM, Player.GetState());
 			Assert.Contains("PLAYER/Guide/Dot(Clone)\n", Screen());
 			Touch(560, 500, TouchPhase.Ended);
 			Assert.DoesNotContain("Guide/Dot", Screen());
-			Assert.Equal(N5UnitPlayer.al.ATTACK, Player.GetState());
+			Assert.Equal(N5UnitPlayer.PlayerState.ATTACK, Player.GetState());
 			Vector3 v = Knights()[0].GetComponent<Rigidbody>().velocity;
 			Assert.True(v.x > 0 && Mathf.Abs(Mathf.Atan2(v.x, v.z) * Mathf.Rad2Deg - 45f) < 2f);
 			List<int> counts = new List<int>();
@@ -194,12 +194,12 @@ namespace Game.Tests
 
 			// a downward swipe while knights are out recalls them
 			Shoot(0.2f, 330);
-			Assert.Equal(N5UnitPlayer.al.WAIT, Player.GetState());
+			Assert.Equal(N5UnitPlayer.PlayerState.WAIT, Player.GetState());
 			if (GM.levelupRoot.activeSelf)
 				Click("ON_CLICK_TOUCH_EMPTY_SPACE");
 			Host.Swipe(360, 700, 360, 400, 0.1f);
-			Assert.Contains(Knights(), k => k.GetState() == N5UnitMyBase.aj.RETURN);
-			Assert.DoesNotContain(Knights(), k => k.GetState() == N5UnitMyBase.aj.FIRE);
+			Assert.Contains(Knights(), k => k.GetState() == N5UnitMyBase.MyBaseState.RETURN);
+			Assert.DoesNotContain(Knights(), k => k.GetState() == N5UnitMyBase.MyBaseState.FIRE);
 			Settle(3f);
 			Assert.Empty(Knights());
 		}

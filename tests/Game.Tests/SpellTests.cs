@@ -40,7 +40,7 @@ namespace Game.Tests
 		static void WaitForDamage()
 		{
 			WaitFor(() => Gm.buttonSkill3.interactable);
-			WaitFor(() => Gm.GetComponent<N5EnemyForce>().GetState() == N5EnemyForce.k.ATTACK);
+			WaitFor(() => Gm.GetComponent<N5EnemyForce>().GetState() == N5EnemyForce.EnemyForceState.ATTACK);
 			Assert.Contains("UI/Game/PrincessHPMax: 10", Screen());
 			Assert.DoesNotContain("UI/Game/PrincessHP: 10\n", Screen());
 		}
@@ -123,7 +123,7 @@ namespace Game.Tests
 			Host.Swipe(360, 300, 360, 600, 0.5f);
 			Host.Wait(1f);
 			Assert.Equal(timer, Gm.imageMobMoveTimer.fillAmount);
-			Assert.Equal(N5UnitPlayer.al.IDLE, Gm.playerScript.GetState());
+			Assert.Equal(N5UnitPlayer.PlayerState.IDLE, Gm.playerScript.GetState());
 			Assert.Contains("UI/Game/Skill1 (disabled)", Screen());
 			Host.Wait(1.5f);
 			Assert.False(OnSpell());

@@ -100,13 +100,13 @@ namespace Game.Tests
 			Fight(() => Shown("UI/BossAlert/Boss"));
 			Assert.Contains("BOSS_OGRE/Hud/HP: 12", Screen());
 			Assert.Equal(195f, Camera.main.GetComponent<OrbitCamera>().GetZoom());
-			for (int i = 0; i < 20 && force.GetState() != N5EnemyForce.k.B_ATTACK; i++)
+			for (int i = 0; i < 20 && force.GetState() != N5EnemyForce.EnemyForceState.B_ATTACK; i++)
 				Host.Wait(0.25f);
 			string summons = Screen();
 			Assert.Contains(summons.Split('\n'), l => l.StartsWith("MOB_") && l.Contains("/Hud/HP: ") && int.Parse(l.Substring(l.LastIndexOf(' '))) >= 20 && int.Parse(l.Substring(l.LastIndexOf(' '))) < 40);
 
 			long gold = N5Inven.Static.haveGold;
-			Fight(() => force.GetState() == N5EnemyForce.k.B_END);
+			Fight(() => force.GetState() == N5EnemyForce.EnemyForceState.B_END);
 			Wait(3f);
 			Assert.DoesNotContain("MOB_", Screen());
 			Assert.True(Within(1.5f, () => Shown("UI/Game/Gem/DIGIT_EFFECT_YELLOW_NORMAL/Digit: +5")));
@@ -121,12 +121,12 @@ namespace Game.Tests
 			RunAt(4, () => { N5CSVParserBoss.Data b = N5Data.Static.GetBossData(4); b.summon_turn = 1; b.summon_min = 24; b.summon_max = 25; });
 			N5EnemyForce force = Gm.enemyForce;
 			Fight(() => Shown("UI/BossAlert/Boss"));
-			Assert.True(Within(20f, () => force.GetState() == N5EnemyForce.k.B_ATTACK));
+			Assert.True(Within(20f, () => force.GetState() == N5EnemyForce.EnemyForceState.B_ATTACK));
 			// the summons fill rows 4 to 7; the one in front of the boss's second column is stunned (as a stun knight's hit does)
 			N5UnitBlock boss = force.GetMonster(2, 3), summon = force.GetMonster(3, 4);
-			summon.SetNextState(N5UnitBlock.af.STUN);
-			Assert.True(Within(20f, () => force.GetState() == N5EnemyForce.k.B_BOSS_MOVE));
-			Assert.True(Within(20f, () => force.GetState() == N5EnemyForce.k.B_ATTACK));
+			summon.SetNextState(N5UnitBlock.BlockState.STUN);
+			Assert.True(Within(20f, () => force.GetState() == N5EnemyForce.EnemyForceState.B_BOSS_MOVE));
+			Assert.True(Within(20f, () => force.GetState() == N5EnemyForce.EnemyForceState.B_ATTACK));
 			Assert.Same(summon, force.GetMonster(3, 4));
 			Assert.Same(boss, force.GetMonster(2, 3));
 		}
