@@ -399,9 +399,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         var play = flytoOb.GetComponent<N5UIFlyto>();
         play.textFly.text = "+" + inExp.ToString();
 
-        var inTo = LsUtil.CameraRayIntersectFromWorld(Camera.main, gameRoot.transform, inFrom);
+        var fromPosition = LsUtil.CameraRayIntersectFromWorld(Camera.main, gameRoot.transform, inFrom);
 
-        play.Fly(textExpCurrent.transform.position, inTo, 1f, 2f, CallbackFlytoAddExp, inExp);
+        play.Fly(textExpCurrent.transform.position, fromPosition, 1f, 2f, CallbackFlytoAddExp, inExp);
     }
 
     void CallbackFlytoAddExp(int inParam)
@@ -811,8 +811,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
     void EVENT_ALL_CLEAR()
     {
-        var xxx = Mathf.RoundToInt(stageGoldSum * N5Config.Static.allClearRewardForGoldSum);
-        EVENT_ADD_GOLD(xxx, true, true);
+        var allClearGold = Mathf.RoundToInt(stageGoldSum * N5Config.Static.allClearRewardForGoldSum);
+        EVENT_ADD_GOLD(allClearGold, true, true);
     }
 
     void EVENT_UI_MSG_GOOD(Vector3 inPosition)

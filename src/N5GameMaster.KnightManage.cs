@@ -305,12 +305,12 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
 
 			// The same limit check as at the end of SellInKnightManager, with the same colour and
 			// button rule.
-			int penalty = GetTotalInKnightManager ();
+			int knightTotal = GetTotalInKnightManager ();
 			Color defaultColor = new Color(255.0f / 255.0f, 248.0f / 255.0f, 210.0f / 255.0f);
 
-			textKnightNumberTotal.color = (penalty > maxKnightCount) ? Color.red : defaultColor;
-			textKnightNumber.color = (penalty > maxKnightCount) ? Color.red : defaultColor;
-			buttonKnightManageDelete.interactable = (penalty > maxKnightCount && knightDisplay == KnightDisplay.NORMAL);
+			textKnightNumberTotal.color = (knightTotal > maxKnightCount) ? Color.red : defaultColor;
+			textKnightNumber.color = (knightTotal > maxKnightCount) ? Color.red : defaultColor;
+			buttonKnightManageDelete.interactable = (knightTotal > maxKnightCount && knightDisplay == KnightDisplay.NORMAL);
 		}
 
 	}
@@ -645,12 +645,12 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
 
 		// Over the level limit, the counters turn red and the delete button is enabled. The button
 		// stays enabled only in the NORMAL display.
-		int penalty = GetTotalInKnightManager ();
+		int knightTotal = GetTotalInKnightManager ();
 		Color defaultColor = new Color(255.0f / 255.0f, 248.0f / 255.0f, 210.0f / 255.0f);
 
-		textKnightNumberTotal.color = (penalty > maxKnightCount) ? Color.red : defaultColor;
-		textKnightNumber.color = (penalty > maxKnightCount) ? Color.red : defaultColor;
-		buttonKnightManageDelete.interactable = (penalty > maxKnightCount && knightDisplay == KnightDisplay.NORMAL);
+		textKnightNumberTotal.color = (knightTotal > maxKnightCount) ? Color.red : defaultColor;
+		textKnightNumber.color = (knightTotal > maxKnightCount) ? Color.red : defaultColor;
+		buttonKnightManageDelete.interactable = (knightTotal > maxKnightCount && knightDisplay == KnightDisplay.NORMAL);
 	}
 
 	public void ON_CLICK_KNIGHT_MANAGE_GOLD () {

@@ -585,7 +585,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 				uiData.bg_manage_unit_new.spriteName = "bg_manage_list_unit_new";
 			}
 			listItemKnight.tablename = "user";
-			listItemKnight.ux = unitID;
+			listItemKnight.unitID = unitID;
 			
 			yield return null;
 			if (delayCountBeforeRate <= 0)
@@ -1466,8 +1466,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 		
 		int stringId = N5Data.Static.GetNameFromKnightTable(knightId);
 		textGetSpecialName.text = N5Data.Static.GetString(stringId);
-		int knightDesc = N5Data.Static.GetPowerFromKnightTable(knightId);
-		textGetSpecialAttack.text = knightDesc.ToString();
+		int knightPower = N5Data.Static.GetPowerFromKnightTable(knightId);
+		textGetSpecialAttack.text = knightPower.ToString();
 		if (textGetSpecialDesc)
 		{
 			stringId = N5Data.Static.GetSkillDescFromKnightTable(knightId);

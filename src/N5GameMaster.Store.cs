@@ -523,12 +523,12 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         dicListItemKnight.Clear();
         listListItemCannonball.Clear();
 
-        bool bCannon = knightDisplay == KnightDisplay.NORMAL || knightDisplay == KnightDisplay.SPECIAL;
+        bool isKnightView = knightDisplay == KnightDisplay.NORMAL || knightDisplay == KnightDisplay.SPECIAL;
 
         buttonKnightManageDelete.interactable = knightDisplay == KnightDisplay.NORMAL;
         
-        rootCannonballView.SetActive(!bCannon);
-        rootKnightView.SetActive(bCannon);
+        rootCannonballView.SetActive(!isKnightView);
+        rootKnightView.SetActive(isKnightView);
 
         StopCoroutine("CoroutineKnightDisplay");
         StopCoroutine("CoroutineCannonDisplay");
@@ -596,7 +596,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
             });
         }
 
-        if(bCannon)
+        if(isKnightView)
             yield return StartCoroutine("CoroutineKnightDisplay");
         else
             yield return StartCoroutine("CoroutineCannonDisplay");

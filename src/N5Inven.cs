@@ -13,11 +13,11 @@ public class N5Inven : MonoBehaviour
         /// Values are kept in CSecureVar wrappers rather than plain fields; every read and write
         /// goes through Get and Set.
         /// </summary>
-        private PelvovelGuard.CSecureVar<int> secureLevel = new PelvovelGuard.CSecureVar<int>();
+        private PelvovelGuard.CSecureVar<int> secureTableID = new PelvovelGuard.CSecureVar<int>();
         public int tableID
         {
-            get{ return this.secureLevel.Get(); }
-            set{ this.secureLevel.Set(value); }
+            get{ return this.secureTableID.Get(); }
+            set{ this.secureTableID.Set(value); }
         }
 
         public Unit( int inTableId )
@@ -180,11 +180,11 @@ public class N5Inven : MonoBehaviour
         set { this.secureGem.Set(value); }
     }
 
-    private PelvovelGuard.CSecureVar<int> secureMaxWave = new PelvovelGuard.CSecureVar<int>(1);
+    private PelvovelGuard.CSecureVar<int> secureWaveRecent = new PelvovelGuard.CSecureVar<int>(1);
     public int waveRecent
     {
-        get { return this.secureMaxWave.Get(); }
-        set { this.secureMaxWave.Set(value); }
+        get { return this.secureWaveRecent.Get(); }
+        set { this.secureWaveRecent.Set(value); }
     }
 
     public int haveUnitDefault = 1;

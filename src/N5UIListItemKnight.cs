@@ -63,7 +63,7 @@ public class N5UIListItemKnight : ListItemBase
 	/// </summary>
 	public string icon_special_knight_pocket_1;
 	public string tablename;
-	public int ux;
+	public int unitID;
 
 	int countHave;
 	int countReserve;
@@ -142,7 +142,7 @@ public class N5UIListItemKnight : ListItemBase
 		countHave = 0;
 		countReserve = 0;
 		tablename = null;
-		ux = 0;
+		unitID = 0;
 		icon_special_knight_pocket_1 = null;
 	}
 
