@@ -235,7 +235,7 @@ public class N5CSVParserStage : LsCSVLoader
         {
             averageMobCountStepSum += arrayStageAverage[stageIter];
         }
-        averageMobCountStepSum /= (float)stepStage;
+        averageMobCountStepSum /= stepStage;
         return averageMobCountStepSum;
     }
     

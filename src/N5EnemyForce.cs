@@ -476,7 +476,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.EnemyForceState>
                 // One debris piece per covered tile. The row term here is +indexZ, the reverse of
                 // the tile-buffer direction.
                 piece.transform.position = leftTop.position + new Vector3(constTileWidth * 0.5f, 0f, -constTileDepth * 0.5f) + new Vector3((inEnemy.tileX + indexX) * constTileWidth, 0f, (-inEnemy.tileZ + indexZ) * constTileDepth);
-                N5Crash pieceCrash = piece.GetComponent<N5Crash>() as N5Crash;
+                N5Crash pieceCrash = piece.GetComponent<N5Crash>();
                 piece.SetActive(true);
                 pieceCrash.Crash(inEnemy.impactVector);
             }
@@ -493,7 +493,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.EnemyForceState>
         GameObject mob = LsObjectPool.Static.Take(inType);
         if( mob )
         {
-            resultUnit = mob.GetComponent<N5UnitBlock>() as N5UnitBlock;
+            resultUnit = mob.GetComponent<N5UnitBlock>();
         }
         else
         {
@@ -509,7 +509,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.EnemyForceState>
         GameObject jail = LsObjectPool.Static.Take(inType);
         if( jail )
         {
-            resultUnit = jail.GetComponent<N5UnitKnightJail>() as N5UnitKnightJail;
+            resultUnit = jail.GetComponent<N5UnitKnightJail>();
         }
         else
         {

@@ -13,19 +13,19 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
     public void OnCheckExplain(CheckEventArgs args)
     {
         Debug.LogWarning("CheckDenied Permission - ");
-        Debug.LogWarning("OnCheckExplain - " + (args).permission);
-        permissionCheck.ShowDialog((args).permission, 0, N5Data.Static.GetString(10113), N5Data.Static.GetString(10112));
-        Debug.LogWarning("OnCheckExplain - " + (args).permission);
+        Debug.LogWarning("OnCheckExplain - " + args.permission);
+        permissionCheck.ShowDialog(args.permission, 0, N5Data.Static.GetString(10113), N5Data.Static.GetString(10112));
+        Debug.LogWarning("OnCheckExplain - " + args.permission);
     }
     public void OnCheckAlready(CheckEventArgs args)
     {
-        Debug.LogWarning("OnCheckAlready - " + (args).permission);
+        Debug.LogWarning("OnCheckAlready - " + args.permission);
 
         permissionGranted = true;
     }
     public void OnCheckFailed(ErrorEventArgs args)
     {
-        Debug.LogWarning("OnCheckFailed - " + (args).permission);
+        Debug.LogWarning("OnCheckFailed - " + args.permission);
         permissionDenied = true;
     }
     public void OnRequestResult(ResultEventArgs args)
@@ -63,7 +63,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
     void OnDestroy()
     {
-        LsEventListener.Broadcast("EVENT_STOP_SOUND_BGM", new object[] { SOUND_BGM.BGM_1 });
+        LsEventListener.Broadcast("EVENT_STOP_SOUND_BGM", SOUND_BGM.BGM_1);
 
         Static = null;
     }
@@ -158,7 +158,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
             if (newRecord)
             {
-                LsEventListener.Broadcast("EVENT_FXGUI_PLAY", new object[] { N5SkeletonAnimator.EVENT.NEW_RECORD });
+                LsEventListener.Broadcast("EVENT_FXGUI_PLAY", N5SkeletonAnimator.EVENT.NEW_RECORD);
             }
 
             imageResultNewRecord.gameObject.SetActive(newRecord);
@@ -518,9 +518,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
         PlayEffectTextScale(originalLocalScaleGold, textGold, 2.5f);
         needUpdateSkillButton = true;
-        LsEventListener.Broadcast("EVENT_FXGUI_PLAY", new object[] { N5SkeletonAnimator.EVENT.GAIN_GOLD });
+        LsEventListener.Broadcast("EVENT_FXGUI_PLAY", N5SkeletonAnimator.EVENT.GAIN_GOLD);
 
-        LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", new object[] { SOUND_FX.COIN_GET });
+        LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.COIN_GET);
 
         if (needGoldPlus)
         {
@@ -539,7 +539,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         StartCoroutine("CoruotineEffectAddGem", addGem);
 
         needUpdateSkillButton = true;
-        LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", new object[] { SOUND_FX.COIN_GET });
+        LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.COIN_GET);
     }
 
     void EVENT_SET_DAMAGE(int inDamage)

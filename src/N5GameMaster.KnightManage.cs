@@ -507,7 +507,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
 			{
 				dicSell[inId] -= 1;
         
-				bool hasNotKnight = (true);
+				bool hasNotKnight = true;
 				// This total is read after the decrement, so it already counts the sold unit as
 				// gone. hasNotKnight is later true when at most one unit remains.
 				int totalInKnightManager = GetTotalInKnightManager ();

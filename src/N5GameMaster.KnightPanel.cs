@@ -306,7 +306,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 			// earlier entry, leaving the earlier item in the scene but off the map.
 			dicListItemKnight[unitID] = listItemKnight;
 			listItemKnight.coroutine2 = StartCoroutine(listItemKnight.DoDelayedGUI());
-			ListItemBase c = listItemKnight as ListItemBase;
+			ListItemBase c = listItemKnight;
 			c.parent = transform;
 			c.knightID = unitID;
 			c.shadowContent.SetActive(false);
@@ -652,7 +652,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 				else
 				{
 					int price = N5Data.Static.GetPriceFromKnightTable(unitID);
-					long priceLong = (long)price;
+					long priceLong = price;
 					// Prices of one billion or more use the digit20 format with overflow so the
 					// label is not clipped.
 					if (price >= 1000000000)
@@ -730,7 +730,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 				}
 				else
 				{
-					long price = (long)N5Data.Static.GetPriceFromKnightTable(unitID);
+					long price = N5Data.Static.GetPriceFromKnightTable(unitID);
 					if (price >= 1000000000)
 					{
 						listItemKnight.lblBuyPrice.horizontalOverflow = HorizontalWrapMode.Overflow;
@@ -904,7 +904,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 			uiData.transform.localScale = Vector3.one;
 			uiData.normalContent.SetActive(true);
 			uiData.arrangedContent.SetActive(false);
-			ListItemBase c = listItemCannonball as ListItemBase;
+			ListItemBase c = listItemCannonball;
 			c.parent = transform;
 			c.itemId = inCannon.cannonSlot;
 			
@@ -1099,7 +1099,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 			cannonBuyConfirm.SetActive(true);
 			N5SceneManager.Static.RegisterClose(ON_CLICK_CANNON_BUY_CANCEL);
 			
-			SetDigitWithScaling((long)price, textCannonBuyPrice);
+			SetDigitWithScaling(price, textCannonBuyPrice);
 		}
 		toggleKnightDisplayNormal.interactable = true;
 		toggleKnightDisplaySpecial.interactable = true;

@@ -626,12 +626,12 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 			
 			int waveRecord = N5Application.Static.saveData.maxWave;
 			
-			// The bool cast uses Unity's object existence test, so reporting is skipped when no
+			// The bool test uses Unity's object existence test, so reporting is skipped when no
 			// LsGPGS instance exists.
-			if( (bool)LsGPGS.Static )
+			if( LsGPGS.Static )
 				LsGPGS.Static.ReportScore( waveRecord );
 				
-			if( (bool)LsGPGS.Static )
+			if( LsGPGS.Static )
 				LsGPGS.Static.ReportAchievementStage( waveRecord );
 			
 			{
@@ -724,7 +724,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 		}
 			
 			
-		currentLine = 0 + 1;
+		currentLine = 1;
 		textLine.text = currentLine.ToString();			
 		textWaveLineCurrent.text = currentLine.ToString();		
 		textWaveLineEnd.text = N5Data.Static.GetWaveLength( currentWave ).ToString();
