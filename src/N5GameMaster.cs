@@ -541,7 +541,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
         enemyForce = gameObject.GetComponent<N5EnemyForce>();
         spellManager = gameObject.GetComponent<N5SpellManager>();
 
-        textVersion.text = "v6.3(73)"; //네이밍 규칙: 마켓 버전(내부 버전)으로 표기하자
+        textVersion.text = "v" + N5Config.constVersion; //네이밍 규칙: 마켓 버전(내부 버전)으로 표기하자
 
         //레벨 그래픽에 있는 substance 텍스처에 영향을 주기 때문에, 시작하자마자 값을 불변으로 고정시켜서 바뀌지 않도록 시작하자
         foreach (GameObject eachChild in arrayLevelGrahpic) {

@@ -61,7 +61,7 @@ public class N5SpellFireball : N5Spell
 		{		
 			GameObject fireObject = LsObjectPool.Static.Take("CFXM_Spell_Fire");
 			// For tileX 1 and tileZ 10 the offset is (6, 0, -38) from the grid's left-top corner.
-			Vector3 positionFromTile = new Vector3(tileX * 4.0f + 2.0f, 0.0f, -tileZ * 4.0f + 2.0f);
+			Vector3 positionFromTile = new Vector3(tileX * N5EnemyForce.constTileWidth + 2.0f, 0.0f, -tileZ * N5EnemyForce.constTileDepth + 2.0f);
 
 			fireObject.transform.position = enemyForce.leftTop.position + positionFromTile + tilePositionOffset;
 			fireObject.SetActive(true);

@@ -167,9 +167,9 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.BlockState>
 
         // One tile spans 4 units. Example: sizeOfTileX 1 and ratio 0.1 give total 4, band 0.4,
         // threshold 2 - 0.4 = 1.6, so local x beyond ±1.6 counts as a shield side.
-        float totalSizeX = sizeOfTileX * 4.0f;
+        float totalSizeX = sizeOfTileX * N5EnemyForce.constTileWidth;
         float shieldSizeX = totalSizeX * shieldSideRatio;
-        float totalSizeZ = sizeOfTileY * 4.0f;
+        float totalSizeZ = sizeOfTileY * N5EnemyForce.constTileDepth;
         float shieldSizeZ = totalSizeZ * shieldSideRatio;
 
         checkShieldSizeX = (totalSizeX * 0.5f) - shieldSizeX;
