@@ -90,7 +90,6 @@ public class LsCSVLoader {
     // ハッシュのキー名から、カラム数を取得
     private int GetColumnCountFromKeyString(string inKey)
     {
-        int data = dicHeader.ContainsKey(inKey) ? dicHeader[inKey] : -1;
-        return data;
+        return dicHeader.ContainsKey(inKey) ? dicHeader[inKey] : -1;
     }
 }

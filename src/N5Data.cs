@@ -239,8 +239,7 @@ public class N5Data : MonoBehaviour
 
     public int GetFinalWaveNumber()
     {
-        int final = dataStageTable.GetFinalWaveNumber();
-        return final;
+        return dataStageTable.GetFinalWaveNumber();
     }
 
     public int GetStartSpawnCount(int waveNo)
@@ -506,9 +505,7 @@ public class N5Data : MonoBehaviour
 
     public string GetString(int inID, params object[] args)
     {
-        string textFromLanguageTable = GetString(inID);
-        textFromLanguageTable = string.Format(textFromLanguageTable, args);
-        return textFromLanguageTable;
+        return string.Format(GetString(inID), args);
     }
 
     public string GetStringWithSkillValue1(int knightId, int inLevel)

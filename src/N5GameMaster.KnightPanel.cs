@@ -544,9 +544,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 				}
 				else
 				{
-					int valueInverse = invenKnight.knightPower;
-					int	valueDigit = LScmDigitConverter.GetDigitValue36Int(valueInverse, 0);
-					listItemKnight.lblUserKnightPower.atlasValue = valueDigit;
+					listItemKnight.lblUserKnightPower.atlasValue = LScmDigitConverter.GetDigitValue36Int(invenKnight.knightPower, 0);
 				}
 				listItemKnight.lblUserKnightPower.transform.Find("icon_digit_4").gameObject.SetActive(false);
 				printf1(listItemKnight.lblUserKnightPower.transform.parent.parent.gameObject.name + " -> 가로(width)=" + (listItemKnight.lblUserKnightPower.transform.parent.GetComponent<UIGrid>().cellWidth * 3)  );
@@ -944,9 +942,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 				}
 				else
 				{
-					int valueInverse = inCannon.GetCombatPower(i);
-					int	valueDigit = LScmDigitConverter.GetDigitValue36Int(valueInverse, 0);
-					uiData.textPower.atlasValue = valueDigit;
+					uiData.textPower.atlasValue = LScmDigitConverter.GetDigitValue36Int(inCannon.GetCombatPower(i), 0);
 				}
 				uiData.textPower.transform.Find("icon_digit_12").gameObject.SetActive(false);
 				printf1(uiData.textPower.transform.parent.parent.gameObject.name + " -> 가로(width)=" + (uiData.textPower.transform.parent.GetComponent<UIGrid>().cellWidth * 3)  );

@@ -107,8 +107,7 @@ public class N5GuideLine : LsState<N5GuideLine.GuideLineState>
         }
         // Builds a direction with z fixed at 1 and x = tan(angle); e.g. 45 degrees gives (1, 0,
         // 1), normalized to about (0.707, 0, 0.707).
-        float temp = Mathf.Tan(Mathf.PI * inDegree / 180.0f);
-        aimDirection = new Vector3(temp, 0.0f, 1.0f);
+        aimDirection = new Vector3(Mathf.Tan(Mathf.PI * inDegree / 180.0f), 0.0f, 1.0f);
         aimDirection = aimDirection.normalized;
     }
 
