@@ -1,4 +1,4 @@
-// Issue 3: loading into the play scene: remote config, update prompt and kill switch, server data, popups, the start screen.
+// Loading into the play scene: remote config, update prompt and kill switch, server data, popups, the start screen.
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;

@@ -1,4 +1,4 @@
-// Issue: the start and the lobby, run through the example's scenes.
+// The start and the lobby, run through the example's scenes.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;

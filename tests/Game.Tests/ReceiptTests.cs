@@ -1,4 +1,4 @@
-// Issue: the store's receipt records print their dumps.
+// The store's receipt records print their dumps.
 using System.Collections.Generic;
 using Xunit;
 

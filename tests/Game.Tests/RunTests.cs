@@ -1,4 +1,4 @@
-// Issue 4: a run: start it, monsters appear, aim and fire, knights bounce and hit, the turn ends, monsters at the wall, jails and bombs, progress.
+// A run: start it, monsters appear, aim and fire, knights bounce and hit, the turn ends, monsters at the wall, jails and bombs, progress.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,8 +12,6 @@ namespace Game.Tests
 	{
 		static N5GameMaster GM { get { return N5GameMaster.Static; } }
 		static N5UnitPlayer Player { get { return GM.playerScript; } }
-
-		/// <summary>A run from the first wave, after the shooting tip, once the monsters are in and the player may aim.</summary>
 
 		/// <summary>Frames until the player may aim again (at most the given seconds), closing the level-up panel that pauses the game.</summary>
 		static void Settle(float seconds = 20f)

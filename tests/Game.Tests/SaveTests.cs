@@ -1,4 +1,4 @@
-// Issue: the whole save, kept across starts, and the backup text.
+// The whole save, kept across starts, and the backup text.
 using UnityEngine;
 using Xunit;
 

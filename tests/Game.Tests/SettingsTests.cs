@@ -1,4 +1,4 @@
-// Issue: play settings, language, cloud backup and restore, exit and the back key (the whole save is in SaveTests).
+// Play settings, language, cloud backup and restore, exit and the back key (the whole save is in SaveTests).
 using System;
 using System.IO;
 using System.Linq;

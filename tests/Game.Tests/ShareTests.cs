@@ -1,4 +1,4 @@
-// Issue: sharing from play, the review and invite prompts (the receipt records are in ReceiptTests).
+// Sharing from play, the review and invite prompts (the receipt records are in ReceiptTests).
 using System;
 using System.IO;
 using System.Linq;

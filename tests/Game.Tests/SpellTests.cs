@@ -1,4 +1,4 @@
-// Issue 6: the three skill buttons (meteor, spear trap, heal) and the spells behind them.
+// The three skill buttons (meteor, spear trap, heal) and the spells behind them.
 using System;
 using System.Text.RegularExpressions;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Issue 9: the gem store (in-app purchase), the gold store, and ad rewards.
+// The gem store (in-app purchase), the gold store, and ad rewards.
 using System;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -15,7 +15,7 @@ namespace Game.Tests
 
 		static readonly FieldInfo StoreController = typeof(LsIApManager).GetField("storeController", BindingFlags.NonPublic | BindingFlags.Static);
 
-		/// <summary>Quits with the given gems and gold in the saved inventory (and the meteor guide seen), then goes to the play scene.</summary>
+		/// <summary>Quits with the given gems and gold in the saved inventory (and the meteor guide seen), then resets the engine, so the next start reads them.</summary>
 		void Save(int gem, long gold)
 		{
 			Start();

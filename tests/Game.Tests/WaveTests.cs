@@ -1,4 +1,4 @@
-// Issue 5: wave clear, bonus, boss and bomb waves, level-up, pause, game over, continue and records.
+// Wave clear, bonus, boss and bomb waves, level-up, pause, game over, continue and records.
 using System;
 using System.Linq;
 using UnityEngine;
